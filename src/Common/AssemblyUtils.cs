@@ -1,0 +1,23 @@
+using System;
+using System.IO;
+using System.Reflection;
+
+namespace ObroVik.AddIns.Common
+{
+    [System.Runtime.InteropServices.ComVisible(false)]
+    public static class AssemblyUtils
+    {
+        public static string GetAddinDirectory()
+        {
+            string dir = String.Empty;
+            Assembly curAssembly = Assembly.GetExecutingAssembly();
+
+            UriBuilder uri = new UriBuilder(curAssembly.CodeBase);
+            string path = Uri.UnescapeDataString(uri.Path.Replace("/", "\\") + uri.Fragment.Replace("/", "\\"));
+
+            dir = Path.GetDirectoryName(path);
+
+            return dir;
+        }
+    }
+}

@@ -1,0 +1,59 @@
+using System;
+using System.Windows.Forms;
+using System.ComponentModel;
+using ObroVik.AddIns;
+using ObroVik.AddIns.Common;
+
+namespace ObroVik.AddIns.ObdelixControls {
+	/// <summary>
+	/// Represents a RichTextBox control.
+	/// </summary>
+	[System.Runtime.InteropServices.ComVisible(false)]
+	public class RichTextBox : System.Windows.Forms.RichTextBox {
+
+		private int dpi = -1;
+		/// <summary>
+		/// Specifies the dots per inch (dpi) resolution that is used to scale the control.
+		/// </summary>
+		[Browsable(false)]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public int DPI {
+			get {
+				if (dpi == -1)
+					return Convert.ToInt32(DPIUtils.DPI);
+				else
+					return dpi;
+			}
+			set {
+				if (dpi == value)
+					return;
+				dpi = value;
+				this.Invalidate();
+			}
+		}
+
+		private float dpiFactor = 1f;
+		/// <summary>
+		/// Scales the control by the specified factor.
+		/// </summary>
+		[Browsable(false)]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		public float DPIFactor {
+			get {
+				return dpiFactor;
+			}
+			set {
+				if (dpiFactor == value)
+					return;
+				dpiFactor = value;
+				this.Invalidate();
+			}
+		}
+
+		/// <summary>
+		/// The RichTextBox constructor.
+		/// </summary>
+		public RichTextBox() {
+		}
+	}
+}
