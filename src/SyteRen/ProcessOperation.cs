@@ -17,7 +17,7 @@ namespace SyteRen
             Trace.WriteLine("RegistryKey = " + RegistryKey);
             RegistryKey view = Microsoft.Win32.RegistryKey.
             OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser,
-            bit == Bitness.the32Bit ? RegistryView.Registry32 : RegistryView.Registry64);
+            bit == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64);
 
             Microsoft.Win32.RegistryKey registryKey = view.OpenSubKey(RegistryKey, true);
 
@@ -44,7 +44,7 @@ namespace SyteRen
 
             Microsoft.Win32.RegistryKey viewLM = Microsoft.Win32.RegistryKey.
             OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine,
-            bit == Bitness.the32Bit ? RegistryView.Registry32 : RegistryView.Registry64);
+            bit == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64);
 
             Microsoft.Win32.RegistryKey registryKeyLM = viewLM.OpenSubKey(RegistryKey, true);
 
