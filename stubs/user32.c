@@ -37,3 +37,4 @@ void *SetWindowsHookExW(int id, void *proc, void *module, int thread) { return (
 void *SetWindowsHookEx(int id, void *proc, void *module, int thread) { return (void *)1; }
 int UnhookWindowsHookEx(void *hook) { return 1; }
 void *CallNextHookEx(void *hook, int code, void *wparam, void *lparam) { return 0; }
+void *LoadCursor(void *instance, intptr_t name) { return 0; }

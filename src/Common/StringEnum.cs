@@ -25,4 +25,16 @@ namespace ObroVik.AddIns.Common{
 		}
 
 	}
+	/// <summary>
+	/// The string value of an enum field, read by StringEnum.GetStringValue.
+	/// </summary>
+	[System.Runtime.InteropServices.ComVisible(false)]
+	[AttributeUsage(AttributeTargets.Field)]
+	public class StringValue : Attribute {
+		public StringValue(string value){
+			Value = value;
+		}
+
+		public string Value { get; private set; }
+	}
 }

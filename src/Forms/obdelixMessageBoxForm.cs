@@ -5,6 +5,7 @@ namespace ObroVik.AddIns.Forms
     using ObroVik.AddIns.Styles;
     using ObroVik.AddIns.Templates;
     using ObroVik.AddIns.Templates.Localization;
+    using Localization = ObroVik.AddIns.Templates.Localization;
     using ObroVik.NativeMethods;
     using System;
     using System.ComponentModel;

@@ -1194,4 +1194,24 @@ namespace ObroVik.AddIns.ObdelixControls
             this.ResetMouseEventArgs();
         }
     }
+    [ComVisible(false)]
+    public class TableCheckBoxAreaNeededEventArgs : EventArgs
+    {
+        /// <summary>
+        /// Gets or sets the mouse location in the grid.
+        /// </summary>
+        public Point Location { get; set; }
+
+        /// <summary>
+        /// Gets or sets whether the location is on a check box (then the mouse down starts no drag).
+        /// </summary>
+        public bool CheckBoxLocation { get; set; }
+    }
+
+    public delegate void TextChangingEventHandler(object sender, TextChangingEventArgs e);
+    public delegate void ValueChangingEventHandler(object sender, ValueChangingEventArgs e);
+    public delegate void FitlerItemsEventHandler(object sender, FitlerItemEventArgs e);
+    public delegate void GetImageEventHandler(object sender, GetImageEventArgs e);
+    public delegate void TableCheckBoxAreaNeededEventHandler(object sender, TableCheckBoxAreaNeededEventArgs e);
+    public delegate bool KeyMessageHandler(ref Message msg);
 }

@@ -6,6 +6,7 @@ using System.ComponentModel.Design;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using ObroVik.AddIns.Common;
+using ObroVik.AddIns.Styles;
 using System.Reflection;
 
 namespace ObroVik.AddIns.ObdelixControls

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Runtime.InteropServices;
 using ObroVik.AddIns.Common;
+using ObroVik.AddIns.Styles;
 
 namespace ObroVik.AddIns.ObdelixControls
 {

@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using ObroVik.AddIns.Common;
+using ObroVik.AddIns.Styles;
 using System.Drawing;
 
 namespace ObroVik.AddIns.ObdelixControls

@@ -25,6 +25,14 @@ namespace ObroVik.AddIns.Styles
             GetPreviewControlsFunc = previewMethod;
         }
 
+        public LabelStyle()
+        {
+        }
+
+        public LabelStyle(StyleSet parent) : base(parent)
+        {
+        }
+
         /// <summary>
         /// Appearance of the command button when the mouse pointer is hovering over it.
         /// </summary>

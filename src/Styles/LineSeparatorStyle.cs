@@ -25,6 +25,10 @@ namespace ObroVik.AddIns.Styles
             GetPreviewControlsFunc = previewMethod;
         }
 
+        public LineSeparatorStyle(StyleSet parent) : base(parent)
+        {
+        }
+
         /// <summary>
         /// Appearance of the command button when the mouse pointer is hovering over it.
         /// </summary>
