@@ -301,7 +301,7 @@ namespace ObroVik.AddIns.ObdelixControls
 		{
 			get
 			{
-				return text;
+				return text ?? string.Empty;
 			}
 			set
 			{

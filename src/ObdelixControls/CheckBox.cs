@@ -111,7 +111,7 @@ namespace ObroVik.AddIns.ObdelixControls
 		private string text = null;
 		public override string Text
 		{
-			get { return this.text; }
+			get { return this.text ?? string.Empty; }
 			set
 			{
 				this.text = value;

@@ -127,7 +127,7 @@ namespace ObroVik.AddIns.ObdelixControls
         {
             get
             {
-                return text;
+                return text ?? string.Empty;
             }
             set
             {

@@ -112,7 +112,7 @@ namespace ObroVik.AddIns.ObdelixControls
         {
             get
             {
-                return text; 
+                return text ?? string.Empty;
             }
             set
             {

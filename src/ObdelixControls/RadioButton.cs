@@ -107,7 +107,7 @@ namespace ObroVik.AddIns.ObdelixControls {
 		/// </summary>
 		public override string Text {
 			get {
-				return text;
+				return text ?? string.Empty;
 			}
 			set {
 				text = value;
