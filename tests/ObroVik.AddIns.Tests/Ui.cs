@@ -1,0 +1,82 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ObroVik.AddIns.Tests
+{
+    // Drives WinForms under Xvfb as a user would: a shown form, real input through the controls' own handlers.
+    static class Ui
+    {
+        public static Form Show(params Control[] controls)
+        {
+            var form = new Form() { Width = 600, Height = 400 };
+            int top = 0;
+            foreach (Control control in controls)
+            {
+                control.Top = top;
+                top += control.Height + 4;
+                form.Controls.Add(control);
+            }
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        // Calls a control's own (protected) input handler, e.g. OnMouseDown, as WinForms does for real input.
+        public static object Call(object target, string method, params object[] args)
+        {
+            MethodInfo info = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                .First(m => m.Name == method && m.GetParameters().Length == args.Length);
+            return info.Invoke(target, args);
+        }
+
+        public static T Field<T>(object target, string name)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (field != null)
+                    return (T)field.GetValue(target);
+            }
+            throw new MissingFieldException(name);
+        }
+
+        public static MouseEventArgs Left(int x, int y)
+        {
+            return new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+        }
+
+        // Runs the action on the UI thread once a modal dialog of type T is open, then returns what the call gave.
+        public static TResult WithDialog<T, TResult>(Func<TResult> call, Action<T> answer) where T : Form
+        {
+            var timer = new Timer() { Interval = 50 };
+            Exception failure = null;
+            timer.Tick += (sender, e) =>
+            {
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                try
+                {
+                    answer(dialog);
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                    dialog.Close();
+                }
+            };
+            timer.Start();
+            TResult result = call();
+            timer.Dispose();
+            if (failure != null)
+                throw new Exception("The dialog's answer failed", failure);
+            return result;
+        }
+    }
+}
