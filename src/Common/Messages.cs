@@ -272,7 +272,7 @@ namespace ObroVik.AddIns.Common
         public static DialogResult ShowInformationLink(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons)
         {
             Boolean checkValue = false;
-            return Messages.show(owner, formIcon, text, caption, buttons, MessageBoxIcon.Asterisk, string.Empty, ref checkValue, false, true, false);
+            return Messages.show(owner, formIcon, text, caption, buttons, MessageBoxIcon.Asterisk, string.Empty, ref checkValue, true, true, false);
         }
 
         public static DialogResult ShowInformationLink(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons, String checkCaption, ref Boolean checkValue)

@@ -517,6 +517,7 @@ namespace ObroVik.AddIns.Forms
             this.labelTextLink.Text = "Please note that you will not be able to undo the changes. ";
             this.labelTextLink.Visible = false;
             this.labelTextLink.VisitedLinkColor = System.Drawing.Color.FromArgb(((int)(((byte)(33)))), ((int)(((byte)(33)))), ((int)(((byte)(33)))));
+            this.labelTextLink.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.onHyperlinkClick);
             // 
             // panelBottom
             // 

@@ -70,6 +70,18 @@ namespace ObroVik.AddIns.Tests
                     failure = ex;
                     dialog.Close();
                 }
+                // An answer that leaves the dialog open fails instead of hanging the run.
+                var guard = new Timer() { Interval = 3000 };
+                guard.Tick += (s, a) =>
+                {
+                    guard.Dispose();
+                    if (!dialog.IsDisposed && dialog.Visible)
+                    {
+                        failure = failure ?? new Exception("The dialog stayed open");
+                        dialog.Close();
+                    }
+                };
+                guard.Start();
             };
             timer.Start();
             TResult result = call();
