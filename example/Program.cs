@@ -31,7 +31,7 @@ namespace ObroVik.AddIns.Example
             ClientSize = new Size(560, 420);
             var flow = new FlowLayoutPanel() { Dock = DockStyle.Fill, Padding = new Padding(8) };
             foreach (ButtonType type in Enum.GetValues(typeof(ButtonType)))
-                flow.Controls.Add(new Button() { ButtonType = type, Style = new ButtonStyle(StyleSet.Instance, null), AutoSize = true, Text = type.ToString() });
+                flow.Controls.Add(new Button() { ButtonType = type, Style = StyleSet.Instance.Button, AutoSize = true, Text = type.ToString() });
             flow.Controls.Add(new CheckBox() { Text = "Check box", AutoSize = true });
             flow.Controls.Add(new RadioButton() { Text = "Radio button", AutoSize = true });
             flow.Controls.Add(new Label() { Text = "Label", AutoSize = true });

@@ -2,12 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using ObroVik.AddIns.Common;
 using ObroVik.AddIns.Forms;
 using ObroVik.AddIns.Styles;
+using ObroVik.NativeMethods;
 using Xunit;
 
 namespace ObroVik.AddIns.Tests
@@ -150,6 +152,92 @@ namespace ObroVik.AddIns.Tests
                 File.Delete(script);
                 File.Delete(target);
             }
+        }
+
+        [Fact]
+        public void TheHtmlFormsHandTheTextToTheBrowser()
+        {
+            string text = "<b>Saved</b> <a href='https://example.org'>details</a>";
+            DialogResult result = Ui.WithDialog<obdelixMessageBoxForm, DialogResult>(
+                () => Messages.ShowWarningHTML(null, text, "Html", MessageBoxButtons.OKCancel, false),
+                form =>
+                {
+                    Assert.True(Find<ObdelixControls.WebBrowser>(form, "webBrowser").Visible);
+                    Assert.False(Find<ObdelixControls.Label>(form, "labelText").Visible);
+                    Assert.False(Find<ObdelixControls.LinkLabel>(form, "labelTextLink").Visible);
+                    Assert.Equal(text, Ui.Field<string>(form, "htmlText"));
+                    Assert.Same(DPISprites.Warning, Find<ObdelixControls.PictureBox>(form, "pictureBoxImage").ImageSprite);
+                    Find<ObdelixControls.Button>(form, "buttonCancel").PerformClick();
+                });
+            Assert.Equal(DialogResult.Cancel, result);
+        }
+
+        public class Host : Form
+        {
+            public class Manager
+            {
+                public bool Enabled { get; set; } = true;
+            }
+
+            public Manager SelectionManager { get; } = new Manager();
+        }
+
+        [Fact]
+        public void AVisibleOwnerHasItsSelectionManagerDisabledWhileTheDialogIsOpen()
+        {
+            var host = new Host();
+            host.Show();
+            try
+            {
+                bool enabledWhileOpen = true;
+                Form owner = null;
+                Answer(() => Messages.ShowInformation(host, null, "Owned.", "Owner"), "OK", DialogResult.OK, form =>
+                {
+                    enabledWhileOpen = host.SelectionManager.Enabled;
+                    owner = form.Owner;
+                });
+                Assert.False(enabledWhileOpen);
+                Assert.True(host.SelectionManager.Enabled);
+                Assert.Same(host, owner);
+
+                Answer(() => Messages.ShowInformation(null, "No owner.", "Owner"), "OK", DialogResult.OK, form => owner = form.Owner);
+                Assert.Null(owner);
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
+
+        [Fact]
+        public void DpiChangedRelaysTheDialogOutAtTheNewDpi()
+        {
+            Answer(() => Messages.ShowInformation(null, "Scaled.", "Dpi"), "OK", DialogResult.OK, form =>
+            {
+                var ok = Find<ObdelixControls.Button>(form, "buttonYes");
+                int width = ok.Width;
+                float fontSize = form.Font.Size;
+                Assert.Equal(96, form.DPI);
+                // ShowDialogEx centers the dialog on its owner's rectangle: the stand-in's is empty, at the origin.
+                Assert.Equal(new System.Drawing.Point(-form.Width / 2, -form.Height / 2), form.Location);
+                IntPtr rect = Marshal.AllocHGlobal(16);
+                Marshal.StructureToPtr(new WinAPI.RECT() { Left = 10, Top = 20, Right = 610, Bottom = 420 }, rect, false);
+                try
+                {
+                    var dpiChanged = Message.Create(form.Handle, 0x02E0, new IntPtr(144 | 144 << 16), rect);
+                    Ui.Call(form, "WndProc", dpiChanged);
+                }
+                finally
+                {
+                    Marshal.FreeHGlobal(rect);
+                }
+                Assert.Equal(144, form.DPI);
+                Assert.Equal(1.5f, form.DPIFactor);
+                Assert.Equal(fontSize * 1.5f, form.Font.Size, 1);
+                // Windows delivers the command the form posted to itself; the stand-in does not, so the test does.
+                Ui.Call(form, "WndProc", Message.Create(form.Handle, 0x0400 + 49, new IntPtr(1), IntPtr.Zero));
+                Assert.InRange(ok.Width, (int)(width * 1.5f) - 1, (int)(width * 1.5f) + 1);
+            });
         }
     }
 }
