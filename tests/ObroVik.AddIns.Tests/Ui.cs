@@ -45,6 +45,14 @@ namespace ObroVik.AddIns.Tests
             throw new MissingFieldException(name);
         }
 
+        // What the control paints, as the screen would show it.
+        public static System.Drawing.Bitmap Paint(Control control)
+        {
+            var bitmap = new System.Drawing.Bitmap(control.Width, control.Height);
+            control.DrawToBitmap(bitmap, new System.Drawing.Rectangle(0, 0, control.Width, control.Height));
+            return bitmap;
+        }
+
         public static MouseEventArgs Left(int x, int y)
         {
             return new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
