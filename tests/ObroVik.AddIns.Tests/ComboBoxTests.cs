@@ -1,0 +1,138 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using ObroVik.AddIns.ObdelixControls;
+using ObroVik.AddIns.Styles;
+using Xunit;
+using ComboBox = ObroVik.AddIns.ObdelixControls.ComboBox;
+
+namespace ObroVik.AddIns.Tests
+{
+    public class ComboBoxTests : IDisposable
+    {
+        class Named : IComboBoxItem
+        {
+            public string Text { get; set; }
+        }
+
+        readonly ComboBox combo = new ComboBox() { Width = 200 };
+        readonly Form form;
+
+        public ComboBoxTests()
+        {
+            combo.Items = new List<object>() { "First", "Second", "Third", new Named() { Text = "Birch" } };
+            form = Ui.Show(combo);
+        }
+
+        public void Dispose()
+        {
+            form.Close();
+        }
+
+        void Key(Keys key)
+        {
+            var message = Message.Create(combo.InnerTextBox.Handle, 0x0100, new IntPtr((int)key), IntPtr.Zero);
+            Ui.Call(combo, "ProcessCmdKey", message, key);
+        }
+
+        void Type(string text)
+        {
+            combo.InnerTextBox.Text = text;
+            Application.DoEvents();
+        }
+
+        [Fact]
+        public void KeysMoveTheSelectionAndRaiseTheChangeEvents()
+        {
+            var events = new List<string>();
+            combo.ValueChanged += (sender, e) => events.Add("value " + combo.Value);
+            combo.SelectedIndexChanged += (sender, e) => events.Add("index " + combo.SelectedIndex);
+            combo.SelectedIndex = 0;
+            Assert.Equal("First", combo.Text);
+
+            Key(Keys.Down);
+            Assert.Equal("Second", combo.Value);
+            Assert.Equal(new[] { "index 1", "value Second" }, events);
+            Key(Keys.Up);
+            Key(Keys.Up);
+            Assert.Equal(0, combo.SelectedIndex);
+            combo.SelectedIndex = 10;
+            Assert.Equal(3, combo.SelectedIndex);
+        }
+
+        [Fact]
+        public void TypingFiltersThePopupByItemText()
+        {
+            // Items where the text matches earlier come first. Under Mono the popup closes again at once
+            // (focus moves before the text box has it); its list stays.
+            Type("ir");
+            var popup = Ui.Field<TextBoxPopupPanel>(combo, "popupPanel");
+            Assert.Equal(new[] { "First", "Birch", "Third" }, popup.Items.Select(i => i is IComboBoxItem ? ((IComboBoxItem)i).Text : i.ToString()));
+
+            combo.FilterItem += (sender, e) => e.Cancel = !e.Item.ToString().StartsWith("S");
+            Type("zz");
+            Assert.Equal(new object[] { "Second" }, Ui.Field<TextBoxPopupPanel>(combo, "popupPanel").Items);
+        }
+
+        [Fact]
+        public void ValueChangingAndTextChangingCanCancel()
+        {
+            combo.SelectedIndex = 0;
+            combo.ValueChanging += (sender, e) => e.Cancel = "Third".Equals(e.NewValue);
+            combo.TextChanging += (sender, e) => e.Cancel = e.NewText == "forbidden";
+            Type("forbidden");
+            Assert.Equal("First", combo.Text);
+            Type("Second");
+            Assert.Equal("Second", combo.Text);
+        }
+
+        [Fact]
+        public void PlaceholderErrorModeAndNumbersOnly()
+        {
+            var other = new System.Windows.Forms.TextBox();
+            form.Controls.Add(other);
+            other.Focus();
+            combo.Placeholder = "Pick one";
+            var placeholder = Ui.Field<ObdelixControls.Label>(combo, "placeholderLabel");
+            Assert.Equal("Pick one", placeholder.Text);
+            Assert.True(placeholder.Visible);
+            Type("Fi");
+            Assert.False(placeholder.Visible);
+
+            combo.AutoResetErrorMode = true;
+            combo.ErrorMode = TextBoxErrorMode.Error;
+            Assert.Equal(StyleSet.Instance.TextBoxError.GetBackColor(ControlState.Normal), combo.InnerTextBox.BackColor);
+            Type("Fir");
+            Assert.Equal(TextBoxErrorMode.None, combo.ErrorMode);
+
+            combo.AllowOnlyNumbers = true;
+            var letter = new KeyPressEventArgs('a');
+            var digit = new KeyPressEventArgs('7');
+            Ui.Call(combo, "onInnerTextBoxKeyPress", combo.InnerTextBox, letter);
+            Ui.Call(combo, "onInnerTextBoxKeyPress", combo.InnerTextBox, digit);
+            Assert.True(letter.Handled);
+            Assert.False(digit.Handled);
+        }
+
+        [Fact]
+        public void TheContextMenuEditsTheText()
+        {
+            ObdelixControls.TextBox box = combo.InnerTextBox;
+            var menu = (TextBoxContextMenu)box.ContextMenuStrip;
+            Func<string, ToolStripItem> item = text => menu.Items.Cast<ToolStripItem>().Single(i => i.Text == text);
+            Action<string> click = text => Ui.Call(menu, "OnItemClicked", new ToolStripItemClickedEventArgs(item(text)));
+            Type("Second");
+            click("SelectAll");
+            Assert.Equal(6, box.SelectionLength);
+            click("Copy");
+            Assert.Equal("Second", Clipboard.GetText());
+            box.Select(0, 3);
+            click("Cut");
+            Assert.Equal("ond", box.Text);
+            box.Select(3, 0);
+            click("Paste");
+            Assert.Equal("ondSec", box.Text);
+        }
+    }
+}
