@@ -48,6 +48,13 @@ namespace ObroVik.AddIns.ObdelixControls
 			Control control = window as Control;
 			Point screenLocation = control != null ? control.PointToScreen(location) : location;
 			rectangle = new Rectangle(screenLocation, measure(text));
+			// Mono's ToolTip shows only within a Form: the tip of a drop-down item goes to the form that opened it.
+			ContextMenuStrip dropDown = control as ContextMenuStrip;
+			if (dropDown != null && dropDown.SourceControl != null && dropDown.SourceControl.FindForm() != null)
+			{
+				window = dropDown.SourceControl.FindForm();
+				location = ((Control)window).PointToClient(screenLocation);
+			}
 			base.Show(text, window, location, duration);
 		}
 
