@@ -1,5 +1,8 @@
+using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using ObroVik.AddIns.Styles;
 using ObroVik.AddIns.Templates.Localization;
 using Xunit;
@@ -45,6 +48,31 @@ namespace ObroVik.AddIns.Tests
             Assert.Equal(new[] { "Yes", "No", "Cancel", "OK" }, new[] { ui.buttonYes, ui.buttonNo, ui.buttonCancel, ui.buttonOK });
             for (int i = 0; i <= 6; i++)
                 Assert.Contains("{%" + i + "%}", html.styles);
+        }
+
+        [Fact]
+        public void EveryStylesPreviewControlsConstructAndPaint()
+        {
+            foreach (PropertyInfo property in typeof(StyleSet).GetProperties().Where(p => typeof(BaseStyle).IsAssignableFrom(p.PropertyType) && p.Name != "Default"))
+            {
+                var style = (BaseStyle)property.GetValue(StyleSet.Instance);
+                List<Control> controls = style.GetPreviewControlsFunc();
+                Assert.NotEmpty(controls);
+                Form form = Ui.Show(controls.ToArray());
+                try
+                {
+                    foreach (Control control in controls)
+                    {
+                        Assert.True(control.Width > 0 && control.Height > 0, property.Name + " " + control.GetType().Name);
+                        using (Bitmap bitmap = Ui.Paint(control))
+                            Assert.NotEqual(Color.Empty.ToArgb(), bitmap.GetPixel(control.Width / 2, control.Height / 2).ToArgb());
+                    }
+                }
+                finally
+                {
+                    form.Close();
+                }
+            }
         }
     }
 }
