@@ -56,7 +56,7 @@ namespace ObroVik.AddIns.Common{
 			RegistryKey curUser = Registry.CurrentUser;
 			using (RegistryKey key = curUser.OpenSubKey(keyName, false)){
 				if (key != null){
-					enableShortCuts = (bool)key.GetValue("EnableShortCuts", enableShortCuts);
+					enableShortCuts = Convert.ToBoolean(key.GetValue("EnableShortCuts", enableShortCuts));
 				}
 			}
 			addinModule.GetType().InvokeMember("HandleShortcuts", BindingFlags.SetProperty, null, addinModule, new object[] { enableShortCuts });
