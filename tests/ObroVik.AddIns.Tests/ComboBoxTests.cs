@@ -134,5 +134,36 @@ namespace ObroVik.AddIns.Tests
             click("Paste");
             Assert.Equal("ondSec", box.Text);
         }
+
+        public class Described
+        {
+            public string Name { get; set; }
+            public string Description { get; set; }
+            public override string ToString() { return Name; }
+        }
+
+        [Fact]
+        public void DropDownShowsTheImageDescriptionAndButtonsOfTheSelectedItem()
+        {
+            var images = new Dictionary<string, System.Drawing.Image>() { { "Book1", new System.Drawing.Bitmap(16, 16) }, { "Book2", new System.Drawing.Bitmap(16, 16) } };
+            var items = new List<object>() { new Described() { Name = "Book1", Description = "C:\\Book1.xlsx" }, new Described() { Name = "Book2", Description = "C:\\Book2.xlsx" } };
+            var extra = new ObdelixControls.Button() { Text = "..." };
+            combo.GetImage += (sender, e) => e.Image = images[e.Item.ToString()];
+            combo.IsDropDown = true;
+            combo.ShowImages = true;
+            combo.ShowDescription = true;
+            combo.Items = items;
+            combo.Buttons = new ExtendedList<ObdelixControls.Button>() { extra };
+            combo.SelectedIndex = 1;
+
+            Assert.Same(images["Book2"], Ui.Field<ObdelixControls.PictureBox>(combo, "pictureBox").Image);
+            Assert.Equal("C:\\Book2.xlsx", Ui.Field<ObdelixControls.Label>(combo, "selectedTextDescriptionLabel").Text);
+            Assert.Equal("Book2", Ui.Field<ObdelixControls.Label>(combo, "selectedTextLabel").Text);
+            Assert.Contains(extra, combo.Controls.Cast<Control>());
+            Assert.False(combo.InnerTextBox.Visible);
+
+            Ui.Call(combo.DropButton, "OnMouseDown", Ui.Left(2, 2));
+            Assert.Equal(items, Ui.Field<TextBoxPopupPanel>(combo, "popupPanel").Items);
+        }
     }
 }
