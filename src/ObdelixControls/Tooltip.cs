@@ -68,9 +68,9 @@ namespace ObroVik.AddIns.ObdelixControls
 			return rectangle;
 		}
 
-		private Font titleFont
+		private Font createTitleFont()
 		{
-			get { return new Font(currentStyle.GetFont(ControlState.Normal, DPI), FontStyle.Bold); }
+			return new Font(currentStyle.GetFont(ControlState.Normal, DPI), FontStyle.Bold);
 		}
 
 		private Size measure(string text)
@@ -79,7 +79,9 @@ namespace ObroVik.AddIns.ObdelixControls
 			Size textSize = Utils.MeasureText(text ?? string.Empty, currentStyle.GetFont(ControlState.Normal, DPI), false);
 			if (!string.IsNullOrEmpty(ToolTipTitle))
 			{
-				Size titleSize = Utils.MeasureText(ToolTipTitle, titleFont, false);
+				Size titleSize;
+				using (Font font = createTitleFont())
+					titleSize = Utils.MeasureText(ToolTipTitle, font, false);
 				textSize = new Size(Math.Max(textSize.Width, titleSize.Width), textSize.Height + titleSize.Height);
 			}
 			return new Size(textSize.Width + DPIUtils.GetDPISize(paddings.Horizontal, DPI), textSize.Height + DPIUtils.GetDPISize(paddings.Vertical, DPI));
@@ -106,9 +108,11 @@ namespace ObroVik.AddIns.ObdelixControls
 			TextFormatFlags flags = TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding;
 			if (!string.IsNullOrEmpty(ToolTipTitle))
 			{
-				Font font = titleFont;
-				TextRenderer.DrawText(e.Graphics, ToolTipTitle, font, location, foreColor, flags);
-				location.Y += Utils.MeasureText(ToolTipTitle, font, false).Height;
+				using (Font font = createTitleFont())
+				{
+					TextRenderer.DrawText(e.Graphics, ToolTipTitle, font, location, foreColor, flags);
+					location.Y += Utils.MeasureText(ToolTipTitle, font, false).Height;
+				}
 			}
 			TextRenderer.DrawText(e.Graphics, e.ToolTipText, currentStyle.GetFont(ControlState.Normal, DPI), location, foreColor, flags);
 		}
