@@ -47,11 +47,8 @@ namespace ObroVik.AddIns.ObdelixControls
 
 		private void applyStyle()
 		{
-			ControlState state = Enabled ? ControlState.Normal : ControlState.Disabled;
 			SpinnerStyle style = StyleSet.Instance.Spinner;
-			Font = style.GetFont(state, DPI);
-			ForeColor = style.GetForeColor(state);
-			BackColor = style.GetBackColor(state);
+			Utils.ApplyStyle(this, style, DPI);
 			if (!style.DefaultSize.IsEmpty)
 				Width = DPIUtils.GetDPISize(style.DefaultSize.Width, DPI);
 		}

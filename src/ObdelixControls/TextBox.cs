@@ -47,11 +47,7 @@ namespace ObroVik.AddIns.ObdelixControls
 
 		private void applyStyle()
 		{
-			ControlState state = Enabled ? ControlState.Normal : ControlState.Disabled;
-			TextBoxStyle style = StyleSet.Instance.TextBox;
-			Font = style.GetFont(state, DPI);
-			ForeColor = style.GetForeColor(state);
-			BackColor = style.GetBackColor(state);
+			Utils.ApplyStyle(this, StyleSet.Instance.TextBox, DPI);
 		}
 
 		/// <summary>
