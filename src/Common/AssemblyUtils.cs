@@ -13,7 +13,7 @@ namespace ObroVik.AddIns.Common
             Assembly curAssembly = Assembly.GetExecutingAssembly();
 
             UriBuilder uri = new UriBuilder(curAssembly.CodeBase);
-            string path = Uri.UnescapeDataString(uri.Path.Replace("/", "\\") + uri.Fragment.Replace("/", "\\"));
+            string path = Uri.UnescapeDataString(uri.Path.Replace("/", Path.DirectorySeparatorChar.ToString()) + uri.Fragment.Replace("/", Path.DirectorySeparatorChar.ToString()));
 
             dir = Path.GetDirectoryName(path);
 

@@ -195,16 +195,14 @@ namespace ObroVik.AddIns.Forms
                 }
 
                 if (!String.IsNullOrEmpty(checkCaption))
-                {
                     obdelixMessageBoxForm.checkEditDontShow.Text = checkCaption;
-                    int checkOffsetRight = obdelixMessageBoxForm.checkEditDontShow.Right + buttonsMargin + (obdelixMessageBoxForm.Width - obdelixMessageBoxForm.buttonCancel.Right);
-                    if (buttons == MessageBoxButtons.YesNoCancel)
-                        checkOffsetRight += obdelixMessageBoxForm.buttonCancel.Width * 3 + buttonsMargin * 2;
-                    else
-                        checkOffsetRight += obdelixMessageBoxForm.buttonCancel.Width * 2 + buttonsMargin;
-                    if (width < checkOffsetRight)
-                        width = checkOffsetRight;
-                }
+                int checkOffsetRight = (String.IsNullOrEmpty(checkCaption) ? obdelixMessageBoxForm.checkEditDontShow.Left : obdelixMessageBoxForm.checkEditDontShow.Right + buttonsMargin) + (obdelixMessageBoxForm.Width - obdelixMessageBoxForm.buttonCancel.Right);
+                if (buttons == MessageBoxButtons.YesNoCancel)
+                    checkOffsetRight += obdelixMessageBoxForm.buttonCancel.Width * 3 + buttonsMargin * 2;
+                else
+                    checkOffsetRight += obdelixMessageBoxForm.buttonCancel.Width * 2 + buttonsMargin;
+                if (width < checkOffsetRight)
+                    width = checkOffsetRight;
                 obdelixMessageBoxForm.Size = new Size(width, height); 
                 obdelixMessageBoxForm.ChangeSizes();
 

@@ -24,6 +24,8 @@ namespace ObroVik.AddIns.Styles
             btn2.Enabled = false;
             btn2.Image = null;
             btn2.Text = "Test";
+            previewControls.Add(btn1);
+            previewControls.Add(btn2);
             return previewControls;
         }
     }

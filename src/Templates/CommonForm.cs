@@ -178,7 +178,6 @@ namespace ObroVik.AddIns.Templates
 
 		protected virtual void OnDPIChanged(int dpi, float dpiFactor)
 		{
-			this.Font = new Font(this.Font.FontFamily, this.Font.Size * DPIFactor, this.Font.Unit);
 		}
 
 		protected virtual void OnBeforeDPIChanged()

@@ -54,10 +54,9 @@ namespace ObroVik.AddIns.Tests
                     Assert.Equal(big[i], DPIUtils.RibbonBigconSize);
                     Assert.Equal(skins[i], DPIImages.SkinName);
                     Assert.Equal(small[i], DPIImages.Informer.Width);
+                    Assert.Equal(small[i], DPIImages.Help.Width);
+                    Assert.Equal(badge[i], DPIImages.Badge.Width);
                 });
-            // The icons hold 16 and 32 pixel images.
-            AtDpi(192f, () => Assert.Equal(32, DPIImages.Help.Width));
-            Assert.Equal(16, DPIImages.Help.Width);
         }
 
         [Fact]

@@ -94,8 +94,7 @@ namespace ObroVik.AddIns.Tests
             string directory = Path.GetDirectoryName(library.Location);
             Assert.Equal(directory, obdelixUtils.GetAppDirectory());
             Assert.Equal(directory, obdelixUtils.GetAssemblyDirectory(library));
-            // Written for Windows paths: on Linux the backslashes leave no directory.
-            Assert.Equal(string.Empty, AssemblyUtils.GetAddinDirectory());
+            Assert.Equal(directory, AssemblyUtils.GetAddinDirectory());
             Assert.Equal(new IntPtr(42), new Win32WindowAdapter(new IntPtr(42)).Handle);
             Assert.Equal(IntPtr.Size == 8, obdelixUtils.Is64BitProcess);
         }

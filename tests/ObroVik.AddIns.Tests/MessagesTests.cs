@@ -95,6 +95,21 @@ namespace ObroVik.AddIns.Tests
         }
 
         [Fact]
+        public void AShortMessageLeavesEachButtonOnTheDialogAboveAVisibleSeparator()
+        {
+            foreach (MessageBoxButtons buttons in new[] { MessageBoxButtons.YesNoCancel, MessageBoxButtons.YesNo })
+                Answer(() => Messages.ShowQuestion(null, "Delete?", "Book1", buttons), "Yes", DialogResult.Yes, form =>
+                {
+                    foreach (var button in form.Controls.Find("panelBottom", true).Single().Controls.OfType<ObdelixControls.Button>().Where(b => b.Visible))
+                        Assert.InRange(button.Left, 0, form.ClientSize.Width - button.Width);
+                    var line = Find<ObdelixControls.LineSeparator>(form, "lineTop");
+                    using (var bitmap = Ui.Paint(line))
+                        Assert.Equal(StyleSet.Instance.LineSeparator.GetBackColor(ControlState.Normal).ToArgb(), bitmap.GetPixel(line.Width / 2, 0).ToArgb());
+                    Assert.NotEqual(System.Drawing.Color.White.ToArgb(), StyleSet.Instance.LineSeparator.GetBackColor(ControlState.Normal).ToArgb());
+                });
+        }
+
+        [Fact]
         public void TheCheckBoxShowsItsCaptionAndGivesBackTheValueClicked()
         {
             bool dontShow = false;
@@ -237,6 +252,7 @@ namespace ObroVik.AddIns.Tests
                 // Windows delivers the command the form posted to itself; the stand-in does not, so the test does.
                 Ui.Call(form, "WndProc", Message.Create(form.Handle, 0x0400 + 49, new IntPtr(1), IntPtr.Zero));
                 Assert.InRange(ok.Width, (int)(width * 1.5f) - 1, (int)(width * 1.5f) + 1);
+                Assert.Equal(fontSize * 1.5f, form.Font.Size, 1);
             });
         }
     }

@@ -73,6 +73,7 @@ namespace ObroVik.AddIns.Tests
                     form.Close();
                 }
             }
+            Assert.Equal(new[] { true, false }, PreviewControls.GetButtonPreview().Select(c => c.Enabled));
         }
     }
 }
