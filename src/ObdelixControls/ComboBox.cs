@@ -296,6 +296,7 @@ namespace ObroVik.AddIns.ObdelixControls
 				{
 					innerTextBox = new InnerTextBox();
 					innerTextBox.ContextMenuStrip = new TextBoxContextMenu(innerTextBox);
+					innerTextBox.ContextMenu = null; // Mono's TextBox has a menu of its own that wins over ContextMenuStrip
 
 					innerTextBox.GotFocus += onInnerTextBoxGotFocus;
 					innerTextBox.LostFocus += onInnerTextBoxLostFocus;
@@ -1041,8 +1042,7 @@ namespace ObroVik.AddIns.ObdelixControls
 		{
 			updatePlaceholder();
 
-            if (dropPopup != null && dropPopup.Visible && !dropPopup.AutoClose && isFocusLeave())
-                closePopup(true);
+            BeginInvoke((MethodInvoker)delegate { if (dropPopup != null && dropPopup.Visible && !dropPopup.AutoClose && isFocusLeave()) closePopup(); });
             
         }
 
@@ -1179,8 +1179,8 @@ namespace ObroVik.AddIns.ObdelixControls
 			Invalidate();
 			initControls();
 
-            if (dropPopup != null && dropPopup.Visible && !dropPopup.AutoClose && isFocusLeave())
-                closePopup();
+            // Mono moves the focus on after this call: ask whether it left once it has arrived.
+            BeginInvoke((MethodInvoker)delegate { if (dropPopup != null && dropPopup.Visible && !dropPopup.AutoClose && isFocusLeave()) closePopup(); });
 		}
 
         /// <summary>
@@ -1608,7 +1608,7 @@ namespace ObroVik.AddIns.ObdelixControls
 			if (!PopupOpened)
 				return;
 			if (async)
-				WinAPI.PostMessage(Handle, cmdMessage, new IntPtr(1), IntPtr.Zero);
+				BeginInvoke((MethodInvoker)delegate { closePopup(); });
             else
             {
 			    if (dropPopup != null)

@@ -89,14 +89,13 @@ namespace ObroVik.AddIns.ObdelixControls
         public override Size GetPreferredSize(Size constrainingSize)
         {
             Size size = base.GetPreferredSize(constrainingSize);
-            if (Parent != null) size.Width = Parent.Width;
             size.Height = ObroVik.AddIns.Common.DPIUtils.GetDPISize(currentStyle.DefaultHeight, DPI);
             return size;
         }
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            Rectangle clientRect = e.ClipRectangle;
+            Rectangle clientRect = new Rectangle(Point.Empty, Size);
             Color backColor = currentStyle.Parent.ContextMenu.Normal.BackColor;
             if (Utils.IsEmptyColor(backColor)) backColor = Color.White;
             SolidBrush backgroundSolidBrush = new SolidBrush(backColor);

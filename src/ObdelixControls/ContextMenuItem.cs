@@ -155,8 +155,6 @@ namespace ObroVik.AddIns.ObdelixControls
 		public override Size GetPreferredSize(Size constrainingSize)
 		{
 			Size ps = base.GetPreferredSize(constrainingSize);
-			if (this.Parent != null)
-				ps.Width = this.Parent.Width;
 			ps.Height = DPIUtils.GetDPISize(this.currentStyle.DefaultHeight, this.DPI);
 			return ps;
 		}
@@ -205,7 +203,7 @@ namespace ObroVik.AddIns.ObdelixControls
 		{
 			base.OnPaint(e);
 			ControlState state = getState();
-            Rectangle rect = e.ClipRectangle;
+            Rectangle rect = new Rectangle(Point.Empty, this.Size);
             paintBackground(e.Graphics, rect, state);
 
             rect = this.ContentRectangle;

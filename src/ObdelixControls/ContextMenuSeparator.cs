@@ -116,8 +116,6 @@ namespace ObroVik.AddIns.ObdelixControls
         public override Size GetPreferredSize(Size constrainingSize)
         {
             Size ps = base.GetPreferredSize(constrainingSize);
-            if (this.Parent != null)
-                ps.Width = this.Parent.Width;
             ps.Height = DPIUtils.GetDPISize(this.currentStyle.DefaultHeight, this.DPI);
             return ps;
         }
@@ -125,7 +123,7 @@ namespace ObroVik.AddIns.ObdelixControls
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            Rectangle rect = e.ClipRectangle;
+            Rectangle rect = new Rectangle(Point.Empty, this.Size);
             Color backColor = currentStyle.Parent.ContextMenu.Normal.BackColor;
             if (Utils.IsEmptyColor(backColor))
                 backColor = Color.White;

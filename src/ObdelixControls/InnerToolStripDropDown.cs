@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using System.Windows.Forms;
 using ObroVik.NativeMethods;
 
@@ -8,6 +9,14 @@ namespace ObroVik.AddIns.ObdelixControls
     {
         private const int WM_ACTIVATEAPP = 0x001C;
         private int cmdMessage = 1046;
+        protected override void OnOpened(EventArgs e)
+        {
+            // Mono hands every key to a shown drop-down and drops those it leaves: give them back to the focused control, as Windows does.
+            PropertyInfo keyboardCapture = typeof(Application).GetProperty("KeyboardCapture", BindingFlags.Static | BindingFlags.NonPublic);
+            if (keyboardCapture != null && keyboardCapture.GetValue(null, null) == this)
+                keyboardCapture.SetValue(null, null, null);
+            base.OnOpened(e);
+        }
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);

@@ -37,6 +37,8 @@ namespace ObroVik.AddIns.ObdelixControls
 		public Spinner()
 		{
 			applyStyle();
+			if (!StyleSet.Instance.Spinner.DefaultSize.IsEmpty)
+				Width = DPIUtils.GetDPISize(StyleSet.Instance.Spinner.DefaultSize.Width, DPI);
 		}
 
 		protected override void OnEnabledChanged(EventArgs e)
@@ -47,10 +49,7 @@ namespace ObroVik.AddIns.ObdelixControls
 
 		private void applyStyle()
 		{
-			SpinnerStyle style = StyleSet.Instance.Spinner;
-			Utils.ApplyStyle(this, style, DPI);
-			if (!style.DefaultSize.IsEmpty)
-				Width = DPIUtils.GetDPISize(style.DefaultSize.Width, DPI);
+			Utils.ApplyStyle(this, StyleSet.Instance.Spinner, DPI);
 		}
 
 		public static List<Control> GetPreviewControls()

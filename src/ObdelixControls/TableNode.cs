@@ -26,7 +26,10 @@ namespace ObroVik.AddIns.ObdelixControls
       get
       {
         if (nodes == null)
+        {
           nodes = new TableNodesList(ParentTable, this);
+          nodes.ListChanged += (sender, e) => { if (ParentTable != null && ParentTable.raiseReloadNodes) ParentTable.ReloadNodes(); };
+        }
         return nodes;
       }
     }

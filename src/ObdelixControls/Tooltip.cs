@@ -17,6 +17,7 @@ namespace ObroVik.AddIns.ObdelixControls
 	{
 		private int dpi = -1;
 		private Rectangle rectangle = Rectangle.Empty;
+		private string shownText = null;
 
 		[Browsable(false)]
 		public int DPI
@@ -48,12 +49,17 @@ namespace ObroVik.AddIns.ObdelixControls
 			Control control = window as Control;
 			Point screenLocation = control != null ? control.PointToScreen(location) : location;
 			rectangle = new Rectangle(screenLocation, measure(text));
-			// Mono's ToolTip shows only within a Form: the tip of a drop-down item goes to the form that opened it.
+			shownText = text;
+			// Mono's ToolTip shows only within a Form: the tip of a drop-down item goes to the form that opened
+			// the menu, or, where the menu was shown at a point, to the active (else the first open) form.
 			ContextMenuStrip dropDown = control as ContextMenuStrip;
-			if (dropDown != null && dropDown.SourceControl != null && dropDown.SourceControl.FindForm() != null)
+			Form form = dropDown != null && dropDown.SourceControl != null ? dropDown.SourceControl.FindForm() : Form.ActiveForm;
+			if (form == null && Application.OpenForms.Count > 0)
+				form = Application.OpenForms[0];
+			if (control is ToolStripDropDown && form != null)
 			{
-				window = dropDown.SourceControl.FindForm();
-				location = ((Control)window).PointToClient(screenLocation);
+				window = form;
+				location = form.PointToClient(screenLocation);
 			}
 			base.Show(text, window, location, duration);
 		}
@@ -89,7 +95,8 @@ namespace ObroVik.AddIns.ObdelixControls
 
 		private void onPopup(object sender, PopupEventArgs e)
 		{
-			e.ToolTipSize = measure(GetToolTip(e.AssociatedControl));
+			string text = GetToolTip(e.AssociatedControl);
+			e.ToolTipSize = measure(string.IsNullOrEmpty(text) ? shownText : text);
 		}
 
 		private void onDraw(object sender, DrawToolTipEventArgs e)

@@ -64,8 +64,7 @@ namespace ObroVik.AddIns.Tests
         [Fact]
         public void TypingFiltersThePopupByItemText()
         {
-            // Items where the text matches earlier come first. Under Mono the popup closes again at once
-            // (focus moves before the text box has it); its list stays.
+            // Items where the text matches earlier come first.
             Type("ir");
             var popup = Ui.Field<TextBoxPopupPanel>(combo, "popupPanel");
             Assert.Equal(new[] { "First", "Birch", "Third" }, popup.Items.Select(i => i is IComboBoxItem ? ((IComboBoxItem)i).Text : i.ToString()));
@@ -73,6 +72,43 @@ namespace ObroVik.AddIns.Tests
             combo.FilterItem += (sender, e) => e.Cancel = !e.Item.ToString().StartsWith("S");
             Type("zz");
             Assert.Equal(new object[] { "Second" }, Ui.Field<TextBoxPopupPanel>(combo, "popupPanel").Items);
+        }
+
+        // The combo on a form of its own, run as a program runs it.
+        void Run(params Action[] steps)
+        {
+            var host = new Form() { Width = 300, Height = 250 };
+            combo.Location = new System.Drawing.Point(10, 10);
+            host.Controls.Add(combo);
+            Ui.Run(host, steps);
+        }
+
+        [Fact]
+        public void TheDropDownStaysOpenTakesARowByKeysAndFiltersWhatIsTyped()
+        {
+            TextBoxPopupPanel popup = null;
+            Run(() => Ui.Mouse(combo, combo.Width - 8, combo.Height / 2, 1),
+                () => { Assert.True(combo.PopupOpened); Ui.Keys("Down Down Return"); },
+                () => { Assert.False(combo.PopupOpened); Assert.Equal("Third", combo.Value); Ui.Keys("End BackSpace BackSpace BackSpace BackSpace BackSpace i r"); },
+                () => { Assert.True(combo.PopupOpened); Assert.Equal("ir", combo.Text); popup = Ui.Field<TextBoxPopupPanel>(combo, "popupPanel"); });
+            Assert.Equal(new[] { "First", "Birch", "Third" }, popup.Items.Select(i => i is IComboBoxItem ? ((IComboBoxItem)i).Text : i.ToString()));
+        }
+
+        [Fact]
+        public void InListModeKeysOpenTheListAndTakeARow()
+        {
+            combo.IsDropDown = true;
+            Run(() => { combo.Focus(); Ui.Mouse(combo, 20, combo.Height / 2); Ui.Keys("space"); },
+                () => { Assert.True(combo.PopupOpened); Ui.Keys("Down Down Return"); },
+                () => { Assert.False(combo.PopupOpened); Assert.Equal("Third", combo.Value); });
+        }
+
+        [Fact]
+        public void ARightClickOnTheTextOpensTheLibrarysMenu()
+        {
+            var menu = (TextBoxContextMenu)combo.InnerTextBox.ContextMenuStrip;
+            Run(() => Ui.Mouse(combo, 20, combo.Height / 2, 3),
+                () => { bool opened = menu.IsOpened; Ui.Keys("Escape"); Assert.True(opened); });
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -62,6 +63,76 @@ namespace ObroVik.AddIns.Tests
             finally
             {
                 menu.Close();
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void EachItemPaintsInItsOwnRowAndTheMenuKeepsItsWidth()
+        {
+            var menu = new ContextMenu();
+            var group = new ContextMenuGroup() { Text = "Templates" };
+            var separator = new ContextMenuSeparator();
+            menu.Items.AddRange(new ToolStripItem[] { group, new ContextMenuItem() { Text = "New template" }, separator, new ContextMenuItem() { Text = "Open folder" } });
+            var widths = new List<int>();
+            for (int i = 0; i < 3; i++)
+            {
+                menu.Show(new Point(50, 50));
+                Application.DoEvents();
+                widths.Add(menu.Width);
+                menu.Close();
+            }
+            Assert.Equal(new[] { widths[0], widths[0], widths[0] }, widths);
+
+            menu.Show(new Point(50, 50));
+            Application.DoEvents();
+            try
+            {
+                using (Bitmap bitmap = Ui.Paint(menu))
+                {
+                    Rectangle line = separator.Bounds;
+                    int y = line.Y + (line.Height - StyleSet.Instance.ContextMenuSeparator.LineHeight) / 2;
+                    Assert.Equal(StyleSet.Instance.ContextMenuSeparator.LineColor.ToArgb(), bitmap.GetPixel(line.X + line.Width / 2, y).ToArgb());
+                    Rectangle caption = group.Bounds;
+                    int dark = 0;
+                    for (int x = caption.Left; x < caption.Right; x++)
+                        for (int row = caption.Top; row < caption.Bottom; row++)
+                            dark += bitmap.GetPixel(x, row).GetBrightness() < 0.5f ? 1 : 0;
+                    Assert.True(dark > 10, "The group's caption is not in its row");
+                }
+            }
+            finally
+            {
+                menu.Close();
+            }
+        }
+
+        [Fact]
+        public void ATipShownAtAPointTakesTheSizeOfItsTextAndShowsForAMenuWithoutSourceControl()
+        {
+            Form form = Ui.Show();
+            try
+            {
+                var tooltip = new Tooltip();
+                Size shown = Size.Empty;
+                tooltip.Popup += (sender, e) => shown = e.ToolTipSize;
+                tooltip.Show("Creates a template", form, new Point(10, 10), 1000);
+                Assert.Equal(tooltip.GetRectangle().Size, shown);
+
+                foreach (Action<ContextMenu> show in new Action<ContextMenu>[] { m => m.Show(new Point(60, 60)), m => m.Show(form, new Point(10, 10)) })
+                {
+                    var menu = new ContextMenu();
+                    var item = new ContextMenuItem() { Text = "New template", ToolTipText = "Creates a template" };
+                    menu.Items.Add(item);
+                    show(menu);
+                    Application.DoEvents();
+                    Ui.Call(item, "OnMouseHover", EventArgs.Empty);
+                    Assert.NotNull(Ui.Field<Tooltip>(item, "tooltip"));
+                    menu.Close();
+                }
+            }
+            finally
+            {
                 form.Close();
             }
         }

@@ -121,6 +121,27 @@ namespace ObroVik.AddIns.Tests
         }
 
         [Fact]
+        public void ASpinnerKeepsTheWidthItsCallerSet()
+        {
+            var spinner = new Spinner() { Width = 150 };
+            var parent = new System.Windows.Forms.Panel() { Width = 200 };
+            parent.Controls.Add(spinner);
+            Form form = Ui.Show(parent);
+            try
+            {
+                spinner.Enabled = false;
+                parent.Enabled = false;
+                parent.Enabled = true;
+                spinner.DPI = 144;
+                Assert.Equal(150, spinner.Width);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        [Fact]
         public void PanelsPaintTheirTypeAndPicturesTakeTheSpriteOfTheirDpi()
         {
             var gray = new Panel() { PanelType = PanelType.Gray, Size = new Size(60, 40) };

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using ObroVik.AddIns.ObdelixControls;
@@ -47,6 +48,28 @@ namespace ObroVik.AddIns.Tests
                 Assert.Same(third, tabs.SelectedTab);
                 Assert.True(third.Visible);
                 Assert.False(first.Visible);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        [Fact]
+        public void RemovingOrInsertingBeforeTheSelectedPageShowsThePageNowAtItsIndex()
+        {
+            Form form = Ui.Show(tabs);
+            try
+            {
+                var selected = new List<TabPage>();
+                tabs.SelectedIndex = 1;
+                tabs.SelectedIndexChanged += (sender, e) => selected.Add(tabs.SelectedTab);
+                tabs.TabPages.Remove(second);
+                Assert.True(third.Visible);
+                tabs.TabPages.Insert(0, new TabPage() { Text = "New" });
+                Assert.True(first.Visible);
+                Assert.False(third.Visible);
+                Assert.Equal(new[] { third, first }, selected);
             }
             finally
             {

@@ -86,6 +86,25 @@ namespace ObroVik.AddIns.Tests
         }
 
         [Fact]
+        public void ChildNodesAddedOrRemovedShowInTheGrid()
+        {
+            TableNode book = table.Nodes.Add("Book1.xlsx", 1024);
+            Form form = Ui.Show(table);
+            try
+            {
+                DataGridView grid = table.Controls.OfType<DataGridView>().Single();
+                TableNode sheet = book.Nodes.Add("Sheet1", 512);
+                Assert.Equal(new object[] { "Book1.xlsx", "Sheet1" }, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value));
+                book.Nodes.Remove(sheet);
+                Assert.Equal(1, grid.Rows.Count);
+            }
+            finally
+            {
+                form.Close();
+            }
+        }
+
+        [Fact]
         public void CellParamsAreEqualByCellButtonAndNode()
         {
             TableNode node = table.Nodes.Add("Book1.xlsx", 1024);

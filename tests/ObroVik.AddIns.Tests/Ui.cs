@@ -53,6 +53,66 @@ namespace ObroVik.AddIns.Tests
             return bitmap;
         }
 
+        // Runs the form in a real message loop, as a program does, and takes the steps in turn, 500 ms after each other.
+        public static void Run(Form form, params Action[] steps)
+        {
+            form.StartPosition = FormStartPosition.Manual;
+            form.Location = System.Drawing.Point.Empty;
+            Exception failure = null;
+            int next = 0;
+            var timer = new Timer() { Interval = 500 };
+            timer.Tick += (sender, e) =>
+            {
+                timer.Stop();
+                if (failure != null || next == steps.Length)
+                {
+                    form.Close();
+                    return;
+                }
+                try
+                {
+                    steps[next++]();
+                }
+                catch (Exception ex)
+                {
+                    failure = ex;
+                }
+                timer.Start();
+            };
+            System.Threading.ThreadExceptionEventHandler thrown = (sender, e) => failure = failure ?? e.Exception;
+            Application.ThreadException += thrown;
+            form.Shown += (sender, e) => timer.Start();
+            try
+            {
+                form.ShowDialog();
+            }
+            finally
+            {
+                Application.ThreadException -= thrown;
+                timer.Dispose();
+            }
+            if (failure != null)
+                throw new Exception("A step failed", failure);
+        }
+
+        // Real input from the X server (xdotool): the mouse at a point of the control, clicked with the button, or keys.
+        public static void Mouse(Control control, int x, int y, int button = 0)
+        {
+            System.Drawing.Point point = control.PointToScreen(new System.Drawing.Point(x, y));
+            Xdotool("mousemove " + point.X + " " + point.Y + (button > 0 ? " click " + button : ""));
+        }
+
+        public static void Keys(string keys)
+        {
+            Xdotool("key --delay 100 " + keys);
+        }
+
+        static void Xdotool(string arguments)
+        {
+            using (var process = System.Diagnostics.Process.Start("xdotool", arguments))
+                process.WaitForExit();
+        }
+
         public static MouseEventArgs Left(int x, int y)
         {
             return new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
