@@ -70,7 +70,6 @@ namespace ObroVik.AddIns.ObdelixControls
 		bool heightFixed = false;
 		string oldTextToRestore = null;
 		CustomHook mouseHook = null;
-		private int cmdMessage = 1045;
 		/// <summary> If True - the OldTextToRestore is not changed.</summary>
 		public bool DontChangeOldTextToRestore = false;
 
@@ -1343,17 +1342,6 @@ namespace ObroVik.AddIns.ObdelixControls
 			}
 
 			return base.ProcessCmdKey(ref msg, keyData);
-		}
-
-        /// <summary>
-        /// Processes Windows messages. 
-        /// </summary>
-        /// <param name="m">The Windows <see cref="T:System.Windows.Forms.Message" /> to process.</param>
-		protected override void WndProc(ref Message m)
-		{
-			base.WndProc(ref m);
-			if(m.Msg == cmdMessage && m.WParam.ToInt32() == 1)
-				closePopup();
 		}
 
         /// <summary>
