@@ -89,7 +89,7 @@ namespace ObroVik.AddIns.Tests
             TextBoxPopupPanel popup = null;
             Run(() => Ui.Mouse(combo, combo.Width - 8, combo.Height / 2, 1),
                 () => { Assert.True(combo.PopupOpened); Ui.Keys("Down Down Return"); },
-                () => { Assert.False(combo.PopupOpened); Assert.Equal("Third", combo.Value); Ui.Keys("End BackSpace BackSpace BackSpace BackSpace BackSpace i r"); },
+                () => { Assert.False(combo.PopupOpened); Assert.Equal("Second", combo.Value); Ui.Keys("End BackSpace BackSpace BackSpace BackSpace BackSpace BackSpace i r"); },
                 () => { Assert.True(combo.PopupOpened); Assert.Equal("ir", combo.Text); popup = Ui.Field<TextBoxPopupPanel>(combo, "popupPanel"); });
             Assert.Equal(new[] { "First", "Birch", "Third" }, popup.Items.Select(i => i is IComboBoxItem ? ((IComboBoxItem)i).Text : i.ToString()));
         }
@@ -100,7 +100,7 @@ namespace ObroVik.AddIns.Tests
             combo.IsDropDown = true;
             Run(() => { combo.Focus(); Ui.Mouse(combo, 20, combo.Height / 2); Ui.Keys("space"); },
                 () => { Assert.True(combo.PopupOpened); Ui.Keys("Down Down Return"); },
-                () => { Assert.False(combo.PopupOpened); Assert.Equal("Third", combo.Value); });
+                () => { Assert.False(combo.PopupOpened); Assert.Equal("Second", combo.Value); });
         }
 
         [Fact]

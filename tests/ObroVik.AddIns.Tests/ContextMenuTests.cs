@@ -99,6 +99,8 @@ namespace ObroVik.AddIns.Tests
                         for (int row = caption.Top; row < caption.Bottom; row++)
                             dark += bitmap.GetPixel(x, row).GetBrightness() < 0.5f ? 1 : 0;
                     Assert.True(dark > 10, "The group's caption is not in its row");
+                    int middle = caption.Top + (caption.Height - StyleSet.Instance.ContextMenuGroup.LineHeight) / 2;
+                    Assert.Equal(StyleSet.Instance.ContextMenuGroup.Normal.BackColor.ToArgb(), bitmap.GetPixel(caption.Right - 12, middle).ToArgb());
                 }
             }
             finally
@@ -118,6 +120,8 @@ namespace ObroVik.AddIns.Tests
                 tooltip.Popup += (sender, e) => shown = e.ToolTipSize;
                 tooltip.Show("Creates a template", form, new Point(10, 10), 1000);
                 Assert.Equal(tooltip.GetRectangle().Size, shown);
+                Size text = shown;
+                int border = StyleSet.Instance.Tooltip.GetBorderColor(ControlState.Normal).ToArgb();
 
                 foreach (Action<ContextMenu> show in new Action<ContextMenu>[] { m => m.Show(new Point(60, 60)), m => m.Show(form, new Point(10, 10)) })
                 {
@@ -127,7 +131,18 @@ namespace ObroVik.AddIns.Tests
                     show(menu);
                     Application.DoEvents();
                     Ui.Call(item, "OnMouseHover", EventArgs.Empty);
-                    Assert.NotNull(Ui.Field<Tooltip>(item, "tooltip"));
+                    Application.DoEvents();
+                    // On the screen: the tip's border at both ends of the size of its text, its background between.
+                    Rectangle tip = Ui.Field<Tooltip>(item, "tooltip").GetRectangle();
+                    Assert.Equal(text, tip.Size);
+                    using (var screen = new Bitmap(tip.Width + 2, tip.Height))
+                    {
+                        using (Graphics graphics = Graphics.FromImage(screen))
+                            graphics.CopyFromScreen(tip.X, tip.Y, 0, 0, screen.Size);
+                        int middle = tip.Height / 2;
+                        Assert.Equal(new[] { border, Color.White.ToArgb(), border }, new[] { screen.GetPixel(0, middle).ToArgb(), screen.GetPixel(2, middle).ToArgb(), screen.GetPixel(tip.Width - 1, middle).ToArgb() });
+                        Assert.NotEqual(border, screen.GetPixel(tip.Width + 1, middle).ToArgb());
+                    }
                     menu.Close();
                 }
             }

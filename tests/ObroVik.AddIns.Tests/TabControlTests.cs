@@ -56,7 +56,7 @@ namespace ObroVik.AddIns.Tests
         }
 
         [Fact]
-        public void RemovingOrInsertingBeforeTheSelectedPageShowsThePageNowAtItsIndex()
+        public void RemovingOrInsertingBeforeTheSelectedPageShowsThePageNowAtItsIndexUnlessTabChangingCancels()
         {
             Form form = Ui.Show(tabs);
             try
@@ -70,6 +70,14 @@ namespace ObroVik.AddIns.Tests
                 Assert.True(first.Visible);
                 Assert.False(third.Visible);
                 Assert.Equal(new[] { third, first }, selected);
+
+                TabChangingEventArgs asked = null;
+                tabs.TabChanging += (sender, e) => { asked = e; e.Cancel = true; };
+                tabs.TabPages.Insert(0, new TabPage() { Text = "Other" });
+                Assert.Equal(2, asked.OldIndex);
+                Assert.Same(first, tabs.SelectedTab);
+                Assert.Equal(2, tabs.SelectedIndex);
+                Assert.True(first.Visible);
             }
             finally
             {
