@@ -40,7 +40,9 @@ namespace SyteRen
                         Trace.WriteLine("@@@ Ixnenex LoadBehavior is " + loadBehavior.ToString());
                     }
                 }
+                registryKey.Close();
             }
+            view.Close();
 
             Microsoft.Win32.RegistryKey viewLM = Microsoft.Win32.RegistryKey.
             OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine,
@@ -66,7 +68,9 @@ namespace SyteRen
                         Trace.WriteLine("@@@ Ixnenex LoadBehavior is " + loadBehavior.ToString());
                     }
                 }
+                registryKeyLM.Close();
             }
+            viewLM.Close();
         }
         ILog log = null;
         public ProcessOperation(ILog log)
@@ -834,6 +838,7 @@ namespace SyteRen
             catch (Exception ex)
             {
                 Log("AddClassesRegistryForAddin: " + ex.Message);
+                throw;
             }
         }
 
