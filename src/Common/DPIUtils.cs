@@ -402,14 +402,14 @@ namespace ObroVik.AddIns.Common
 
         public static Image GetImageFromIcon(Icon icon, int width)
         {
-            var ico = new Icon(icon, new Size(width, width));
-            return ico.ToBitmap();
+            using (var ico = new Icon(icon, new Size(width, width)))
+                return ico.ToBitmap();
         }
 
         public static Image GetImageFromIcon(Icon icon, Size size)
         {
-            var ico = new Icon(icon, size);
-            return ico.ToBitmap();
+            using (var ico = new Icon(icon, size))
+                return ico.ToBitmap();
         }
 
         public static int BadgeSize

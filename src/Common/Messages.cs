@@ -123,7 +123,7 @@ namespace ObroVik.AddIns.Common
         public static DialogResult ShowWarning(Icon formIcon, String text, String caption, Boolean showLink)
         {
             Boolean checkValue = false;
-            return Messages.ShowWarning(formIcon, text, caption, MessageBoxButtons.OK, (String)null, ref checkValue);
+            return Messages.show((IWin32Window)null, formIcon, text, caption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, (String)null, ref checkValue, showLink);
         }
 
         public static DialogResult ShowWarning(Icon formIcon, String text, String caption, MessageBoxButtons buttons)

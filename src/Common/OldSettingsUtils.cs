@@ -69,9 +69,9 @@ namespace ObroVik.AddIns.Common {
 							Trace.WriteLine("@@@ MoveOldRegistryOptions " + valueName);
 						}
 					}
-					keyFrom.Close();
-					keyTo.Close();
 				}
+				keyFrom?.Close();
+				keyTo?.Close();
 			} catch(Exception e){
 				Trace.WriteLine("@@@ MoveOldRegistryOptions error: " + e.Message);
 			}

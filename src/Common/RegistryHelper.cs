@@ -47,7 +47,7 @@ namespace ObroVik.AddIns.Common
 			RegistryKey regKey = null;
 			try
 			{
-				regKey = Registry.CurrentUser.OpenSubKey(regPath, true);
+				regKey = Registry.CurrentUser.OpenSubKey(regPath);
 				if (regKey == null)
 					return defaultVal;
 

@@ -35,8 +35,8 @@ namespace ObroVik.AddIns.Common {
             ProcessStartInfo info = new ProcessStartInfo();
             info.Verb = "open";
             info.FileName = "hh";
-            info.Arguments = String.IsNullOrEmpty(helpTopic) ? helpFile :
-                helpFile + "::" + helpTopic;
+            info.Arguments = "\"" + (String.IsNullOrEmpty(helpTopic) ? helpFile :
+                helpFile + "::" + helpTopic) + "\"";
             info.UseShellExecute = false;
             info.WindowStyle = ProcessWindowStyle.Normal;
 

@@ -226,7 +226,7 @@ namespace ObroVik.AddIns.Common{
 
 		public static void OpenLink(string link)
         {
-            string escapedLink = Uri.EscapeUriString(link);
+            string escapedLink = Uri.IsWellFormedUriString(link, UriKind.Absolute) ? link : Uri.EscapeUriString(link);
             System.Diagnostics.Process.Start(escapedLink);
         }
 

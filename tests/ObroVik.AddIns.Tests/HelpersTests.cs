@@ -55,6 +55,46 @@ namespace ObroVik.AddIns.Tests
             Assert.False(StrUtils.Equals(null, "book"));
         }
 
+        // The help viewer is a program on PATH: here a stand-in that writes down the arguments it got. Mono starts a
+        // link as a program on PATH before it would hand it to a browser: a stand-in at the link's own path does the same.
+        [Fact]
+        public void HelpAndLinksReachTheirViewerWhole()
+        {
+            string bin = Path.Combine(Path.GetTempPath(), "viewers-" + Guid.NewGuid().ToString("N"));
+            string got = Path.Combine(bin, "got");
+            Directory.CreateDirectory(Path.Combine(bin, "https:", "x.org"));
+            string path = Environment.GetEnvironmentVariable("PATH");
+            try
+            {
+                foreach (string viewer in new[] { "hh", Path.Combine("https:", "x.org", "my%20help") })
+                {
+                    File.WriteAllText(Path.Combine(bin, viewer), "#!/bin/sh\nprintf '%s|' \"$@\" > " + got + ".tmp && mv " + got + ".tmp " + got + "\n");
+                    System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(bin, viewer)).WaitForExit();
+                }
+                Environment.SetEnvironmentVariable("PATH", bin + ":" + path);
+                Func<string> wait = () =>
+                {
+                    for (int i = 0; i < 50 && !File.Exists(got); i++)
+                        Thread.Sleep(100);
+                    string text = File.ReadAllText(got);
+                    File.Delete(got);
+                    return text;
+                };
+
+                obdelixHtmlHelp.ShowHelp("/opt/My Addin/help.chm", "start.htm");
+                Assert.Equal("/opt/My Addin/help.chm::start.htm|", wait());
+                obdelixUtils.OpenLink("https://x.org/my%20help");
+                Assert.Equal("|", wait());
+                obdelixUtils.OpenLink("https://x.org/my help");
+                Assert.Equal("|", wait());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("PATH", path);
+                Directory.Delete(bin, true);
+            }
+        }
+
         [Fact]
         public void CultureFollowsTheAddinsCultureName()
         {
