@@ -97,9 +97,13 @@ namespace ObroVik.NativeMethods
             return (GetKeyState(virtualKey) & 0x8000) != 0;
         }
 
+        /// <summary>The system DPI; where Windows has no GetDpiForSystem (before 10 1607), that of the screen.</summary>
         public static int GetSystemDpi()
         {
-            return (int)GetDpiForSystem();
+            if (DPIAwareAPI.IsSupported)
+                return (int)GetDpiForSystem();
+            using (Graphics screen = Graphics.FromHwnd(IntPtr.Zero))
+                return (int)screen.DpiX;
         }
     }
 }

@@ -78,7 +78,7 @@ namespace ObroVik.AddIns.Templates
 			else
 			{
 				if (thisHandle != IntPtr.Zero) {
-					return DPIAwareAPI.GetDpiForWindow(thisHandle);
+					return WinAPI.GetSystemDpi();
 				} else { 
 					return WinAPI.GetSystemDpi();
 				}
@@ -166,7 +166,7 @@ namespace ObroVik.AddIns.Templates
 			if (ownerHandle == IntPtr.Zero) ownerHandle = WinAPI.GetActiveWindow();
 			IntPtr hMon = WinAPI.MonitorFromWindow(ownerHandle, WinAPI.MONITOR_DEFAULTTONEAREST);
 			int dpiNew = DPIAwareAPI.GetDpiForMonitor(hMon, DPIAwareAPI.MonitorDPIType.Effective);
-			float dpiFactorNew = (float)dpiNew / (float)DPIAwareAPI.GetDpiForSystem();
+			float dpiFactorNew = (float)dpiNew / (float)WinAPI.GetSystemDpi();
 			System.Windows.Forms.DialogResult dialogResult = System.Windows.Forms.DialogResult.None;
 			if (thisHandle == IntPtr.Zero) this.CreateHandle();
 			WinAPI.RECT rect = WinAPI.GetWindowRect(ownerHandle);
