@@ -512,7 +512,7 @@ namespace ObroVik.AddIns.Styles {
 
     [Category("Size")]
     [Description("Separator Height")]
-    [DefaultValue("0")]
+    [DefaultValue(0)]
     public int DefaultHeight { get; set; } = 0;
 
     [Category("Size")]
@@ -548,7 +548,7 @@ namespace ObroVik.AddIns.Styles {
   public class ContextMenuItemStyle : BaseStyle {
     [Category("Size")]
     [Description("Item Height")]
-    [DefaultValue("0")]
+    [DefaultValue(0)]
     public int DefaultHeight { get; set; } = 0;
     [Category("Size")]
     [Description("Container paddings")]
@@ -619,7 +619,7 @@ namespace ObroVik.AddIns.Styles {
 
     [Category("Size")]
     [Description("Separator Height")]
-    [DefaultValue("0")]
+    [DefaultValue(0)]
     public int DefaultHeight { get; set; } = 0;
 
     [Category("Color")]

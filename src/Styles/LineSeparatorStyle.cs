@@ -60,7 +60,7 @@ namespace ObroVik.AddIns.Styles
         /// <summary>
         /// Separator Height
         /// </summary>
-        [Category("Size"), Description("Separator Height"), DefaultValue("0")]
+        [Category("Size"), Description("Separator Height"), DefaultValue(0)]
         public int LineWidth { get; set; } = 0;
     }
 }

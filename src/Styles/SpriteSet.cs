@@ -144,6 +144,9 @@ namespace ObroVik.AddIns.Styles
             else if (dpi >= 125 * 96 / 100 && Sprite100 != null)
                 rez = Sprite100;
 
+            if (rez == null)
+                rez = Sprite100 ?? Sprite125 ?? Sprite150 ?? Sprite175 ?? Sprite200 ?? Sprite250 ?? Sprite300 ?? Sprite350;
+
             return rez;
         }
 

@@ -38,6 +38,7 @@ namespace ObroVik.AddIns.Styles
             result.CollapseGlyphSprite = CollapseGlyphSprite;
             result.Borders = Borders;
             result.HighlightedTextBackColor = HighlightedTextBackColor;
+            result.DragDropLineColor = DragDropLineColor;
             return result;
         }
 
@@ -283,7 +284,7 @@ namespace ObroVik.AddIns.Styles
             Normal.Font = new Font(GetFont(ControlState.Normal, false, false, dpi), style);
             Hover.Font = new Font(GetFont(ControlState.Hover, false, false, dpi), style);
             Pressed.Font = new Font(GetFont(ControlState.Pressed, true, false, dpi), style);
-            SelectedUnfocused.Font = new Font(GetFont(ControlState.Normal, false, false, dpi), style);
+            SelectedUnfocused.Font = new Font(GetFont(ControlState.Pressed, false, false, dpi), style);
             Checked.Font = new Font(GetFont(ControlState.Normal, true, true, dpi), style);
             CheckedUnfocused.Font = new Font(GetFont(ControlState.Normal, false, true, dpi), style);
         }
@@ -294,7 +295,7 @@ namespace ObroVik.AddIns.Styles
             Normal.Font = new Font(GetFont(ControlState.Normal, false, false, dpi).FontFamily, size);
             Hover.Font = new Font(GetFont(ControlState.Hover, false, false, dpi).FontFamily, size);
             Pressed.Font = new Font(GetFont(ControlState.Pressed, true, false, dpi).FontFamily, size);
-            SelectedUnfocused.Font = new Font(GetFont(ControlState.Normal, false, false, dpi).FontFamily, size);
+            SelectedUnfocused.Font = new Font(GetFont(ControlState.Pressed, false, false, dpi).FontFamily, size);
             Checked.Font = new Font(GetFont(ControlState.Normal, true, true, dpi).FontFamily, size);
             CheckedUnfocused.Font = new Font(GetFont(ControlState.Normal, false, true, dpi).FontFamily, size);
         }
