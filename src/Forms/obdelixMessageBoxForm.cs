@@ -352,15 +352,20 @@ namespace ObroVik.AddIns.Forms
                                                            .Replace("{%2%}", HexConverter(StyleSet.Instance.LinkLabel.GetForeColor(ControlState.Normal)))
                                                            .Replace("{%3%}", HexConverter(StyleSet.Instance.Label.GetForeColor(ControlState.Normal)))
                                                            .Replace("{%4%}", StyleSet.Instance.LinkLabel.GetFont(ControlState.Normal, DPI).FontFamily.Name)
-                                                           .Replace("{%5%}", StyleSet.Instance.LinkLabel.GetFont(ControlState.Normal, DPI).SizeInPoints.ToString())
+                                                           .Replace("{%5%}", StyleSet.Instance.LinkLabel.GetFont(ControlState.Normal, DPI).SizeInPoints.ToString(System.Globalization.CultureInfo.InvariantCulture))
                                                            .Replace("{%6%}", HexConverter(backColor));
                 html.AppendLine(stylesStr);
                 html.AppendLine(text);
 
                 this.webBrowser.Navigate("about:blank");
-                this.webBrowser.Document.OpenNew(true);
-                this.webBrowser.Document.Write(html.ToString());
-                this.webBrowser.Refresh();
+                if (this.webBrowser.Document == null)
+                    this.webBrowser.DocumentText = html.ToString();
+                else
+                {
+                    this.webBrowser.Document.OpenNew(true);
+                    this.webBrowser.Document.Write(html.ToString());
+                    this.webBrowser.Refresh();
+                }
                 #endregion
             }
             catch (Exception) { }
@@ -420,7 +425,7 @@ namespace ObroVik.AddIns.Forms
         {
             if (keyData == Keys.Escape)
             {
-                this.DialogResult = DialogResult.Cancel;
+                this.DialogResult = this.CancelButton.DialogResult;
                 return true;
             }
             else
