@@ -184,8 +184,8 @@ namespace ObroVik.AddIns.ObdelixControls
 			var img = this.currentStyle.GlyphSprite.GetImage(DPI);
 			if (img != null)
 			{
-				width += currentStyle.GlyphPaddings.Horizontal;
-				height += currentStyle.GlyphPaddings.Vertical;
+				width += ControlDPIExtensions.GetDPISize(this, currentStyle.GlyphPaddings.Horizontal, DPI);
+				height += ControlDPIExtensions.GetDPISize(this, currentStyle.GlyphPaddings.Vertical, DPI);
 				width += img.Width;
 				height += img.Width;
 			}

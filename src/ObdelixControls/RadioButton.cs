@@ -178,8 +178,8 @@ namespace ObroVik.AddIns.ObdelixControls {
 
 			Image image = currentStyle.GlyphSprite.GetImage(this.DPI);
 			if (image != null) {
-				w += currentStyle.GlyphPaddings.Horizontal;
-				h += currentStyle.GlyphPaddings.Vertical;
+				w += this.GetDPISize(currentStyle.GlyphPaddings.Horizontal, DPI);
+				h += this.GetDPISize(currentStyle.GlyphPaddings.Vertical, DPI);
 
 				w += image.Width;
 				h += image.Width;
@@ -372,7 +372,7 @@ namespace ObroVik.AddIns.ObdelixControls {
 				pen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
 				Rectangle focusRect = Rectangle.Empty;
 				if (string.IsNullOrEmpty(this.Text))
-					focusRect = new Rectangle(glyphRect.X + indent, glyphRect.Y + indent, glyphRect.Width - indent-1, glyphRect.Height - indent*2-1);
+					focusRect = new Rectangle(glyphRect.X + indent, glyphRect.Y + indent, glyphRect.Width - indent*2-1, glyphRect.Height - indent*2-1);
 				else
 					focusRect = new Rectangle(textRect.X - indent, textRect.Y, textRect.Width, textRect.Height);
 

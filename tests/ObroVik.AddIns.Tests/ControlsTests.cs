@@ -87,6 +87,16 @@ namespace ObroVik.AddIns.Tests
                 Size glyph = StyleSet.Instance.CheckBox.GlyphSprite.GetImage(96).Size;
                 Assert.True(check.Width > glyph.Width + Utils.MeasureText("Check", StyleSet.Instance.CheckBox.GetFont(ControlState.Normal, 96)).Width);
                 Assert.True(second.Width > Utils.MeasureText("Second", StyleSet.Instance.RadioButton.GetFont(ControlState.Normal, 96)).Width);
+
+                // At 150% the glyph's paddings (8 + 8) are painted as 24 pixels: the auto size leaves the text the room it measures.
+                var checkStyle = new CheckBoxStyle(StyleSet.Instance, null) { Normal = StyleSet.Instance.CheckBox.Normal, GlyphSprite = StyleSet.Instance.CheckBox.GlyphSprite, GlyphPaddings = new Padding(8, 0, 8, 0) };
+                var radioStyle = new RadioButtonStyle(StyleSet.Instance, null) { Normal = StyleSet.Instance.RadioButton.Normal, GlyphSprite = StyleSet.Instance.RadioButton.GlyphSprite, GlyphPaddings = new Padding(8, 0, 8, 0) };
+                var wideCheck = new CheckBox() { Text = "Check", Style = checkStyle, UseDefaultStyle = false, AutoSize = true, DPI = 144 };
+                var wideRadio = new RadioButton() { Text = "Second", Style = radioStyle, UseDefaultStyle = false, AutoSize = true, DPI = 144 };
+                int textRoom = wideCheck.Width - checkStyle.GlyphSprite.GetImage(144).Width - 24;
+                Assert.True(textRoom >= Utils.MeasureText("Check", checkStyle.GetFont(ControlState.Normal, 144)).Width, textRoom.ToString());
+                textRoom = wideRadio.Width - radioStyle.GlyphSprite.GetImage(144).Width - 24;
+                Assert.True(textRoom >= Utils.MeasureText("Second", radioStyle.GetFont(ControlState.Normal, 144)).Width, textRoom.ToString());
             }
             finally
             {
