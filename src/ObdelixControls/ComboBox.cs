@@ -262,7 +262,7 @@ namespace ObroVik.AddIns.ObdelixControls
 					var pt = new Point(m.pt.X - dropPopup.Left, m.pt.Y - dropPopup.Top);
 					if (!dropPopup.ClientRectangle.Contains(pt))
 					{
-						pt = new Point(m.pt.X - this.Left, m.pt.Y - this.Top);
+						pt = this.PointToClient(m.pt);
 						if (!this.ClientRectangle.Contains(pt))
 							closePopup();
 					}

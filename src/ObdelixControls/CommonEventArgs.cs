@@ -1089,6 +1089,7 @@ namespace ObroVik.AddIns.ObdelixControls
 
         private Rectangle dragBoxFromMouseDown = Rectangle.Empty;
         private int rowIndexFromMouseDown = -1;
+        private bool mouseDownDelayed = false;
 
         internal MouseEventArgs LastLeftMouseDownArgs = null;
 
@@ -1123,7 +1124,10 @@ namespace ObroVik.AddIns.ObdelixControls
                             foreach (DataGridViewRow rw in this.SelectedRows)
                             {
                                 if (rw.Index == this.rowIndexFromMouseDown)
+                                {
+                                    this.mouseDownDelayed = true;
                                     return;
+                                }
                             }
 
                             base.OnMouseDown(e);
@@ -1157,9 +1161,10 @@ namespace ObroVik.AddIns.ObdelixControls
             if (this.LastLeftMouseDownArgs != null && e.Button == MouseButtons.Left)
             {
                 if (this.AllowDrop)
-                    if (this.MultiSelect)
+                    if (this.MultiSelect && this.mouseDownDelayed)
                         base.OnMouseDown(this.LastLeftMouseDownArgs);
             }
+            this.mouseDownDelayed = false;
 
             base.OnMouseUp(e);
         }

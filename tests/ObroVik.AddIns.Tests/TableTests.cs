@@ -155,6 +155,33 @@ namespace ObroVik.AddIns.Tests
             {
                 form.Close();
             }
+
+            // With multi-select, a click on a row not yet selected presses the grid once: on the press, not again on the release.
+            var many = new DoubleBufferedDataGridView() { Width = 300, Height = 200, AllowDrop = true, MultiSelect = true, SelectionMode = DataGridViewSelectionMode.FullRowSelect };
+            many.Columns.Add("Name", "Name");
+            many.Rows.Add("first");
+            many.Rows.Add("second");
+            form = Ui.Show(many);
+            try
+            {
+                var presses = new List<int>();
+                many.CellMouseDown += (s, e) => presses.Add(e.RowIndex);
+                Rectangle second = many.GetCellDisplayRectangle(0, 1, false);
+                Ui.Call(many, "OnMouseDown", Ui.Left(second.X + 5, second.Y + 5));
+                Ui.Call(many, "OnMouseUp", Ui.Left(second.X + 5, second.Y + 5));
+                Assert.Equal(new[] { 1 }, presses);
+                Assert.True(many.Rows[1].Selected);
+
+                // A row already selected is pressed on the release, so that a press on the selection can drag it whole.
+                Ui.Call(many, "OnMouseDown", Ui.Left(second.X + 5, second.Y + 5));
+                Assert.Equal(new[] { 1 }, presses);
+                Ui.Call(many, "OnMouseUp", Ui.Left(second.X + 5, second.Y + 5));
+                Assert.Equal(new[] { 1, 1 }, presses);
+            }
+            finally
+            {
+                form.Close();
+            }
         }
     }
 }
