@@ -495,8 +495,8 @@ namespace ObroVik.AddIns.ObdelixControls
             this.Invalidate();
             if (this.placeholderLabel != null)
                 this.placeholderLabel.Visible = !string.IsNullOrEmpty(this.Placeholder) &&
-                    string.IsNullOrEmpty(this.innerDateTimePickerPanel.Text) &&
-                    !this.innerDateTimePickerPanel.Focused && this.Enabled;
+                    this._value == null &&
+                    !this.innerDateTimePicker.Focused && this.Enabled;
         }
 
         private ControlState getState()
@@ -634,9 +634,14 @@ namespace ObroVik.AddIns.ObdelixControls
             if (!this.raiseValueChanged)
                 return;
 
-            this.Value = this.innerDateTimePicker.Value;
+            ValueChangingEventArgs args = new ValueChangingEventArgs(this.oldValue, this.innerDateTimePicker.Value);
+            if (this.ValueChanging != null)
+                this.ValueChanging(this, args);
+            this.Value = args.Cancel ? this.oldValue : args.NewValue;
             if (this.PopupOpened)
                 this.calendarPopupPanel.SelectedDate = (DateTime)this.Value;
+            if (!args.Cancel && this.ValueChanged != null)
+                this.ValueChanged(this, EventArgs.Empty);
         }
         
 

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Windows.Forms;
 using ObroVik.AddIns.ObdelixControls;
 using Xunit;
 using DateTimePicker = ObroVik.AddIns.ObdelixControls.DateTimePicker;
+using Label = ObroVik.AddIns.ObdelixControls.Label;
 
 namespace ObroVik.AddIns.Tests
 {
@@ -46,6 +48,31 @@ namespace ObroVik.AddIns.Tests
             {
                 form.Close();
             }
+
+            // The placeholder shows while no date is given and the picker is not focused; a date changed by keys in the
+            // picker itself is a change like one picked in the calendar.
+            var typed = new DateTimePicker() { Width = 160, Format = DateTimePickerFormat.Custom, CustomFormat = "yyyy-MM-dd", Placeholder = "Pick a date" };
+            var other = new System.Windows.Forms.Button() { Top = 60 };
+            var keys = new Form() { Width = 300, Height = 200 };
+            keys.Controls.Add(typed);
+            keys.Controls.Add(other);
+            var placeholder = Ui.Field<Label>(typed, "placeholderLabel");
+            int year = ((DateTime)typed.Value).Year;
+            var seen = new List<string>();
+            typed.ValueChanging += (sender, e) => seen.Add("changing to " + ((DateTime)e.NewValue).Year);
+            typed.ValueChanged += (sender, e) => seen.Add("changed");
+            Ui.Run(keys,
+                () => other.Focus(),
+                () => { Assert.True(placeholder.Visible); Ui.Mouse(typed, 20, typed.Height / 2, 1); },
+                () => { Assert.False(placeholder.Visible); Ui.Mouse(typed, 20, typed.Height / 2, 1); },
+                () => Ui.Keys("Up"),
+                () => other.Focus(),
+                () =>
+                {
+                    Assert.Equal(new[] { "changing to " + (year + 1), "changed" }, seen);
+                    Assert.Equal(year + 1, ((DateTime)typed.Value).Year);
+                    Assert.False(placeholder.Visible);
+                });
         }
     }
 }
