@@ -59,7 +59,7 @@ namespace ObroVik.AddIns.ObdelixControls
         object value;
         return column != null && values.TryGetValue(column, out value) ? value : null;
       }
-      set { values[column] = value; }
+      set { if (column != null) values[column] = value; }
     }
 
     /// <summary>

@@ -24,21 +24,22 @@ namespace ObroVik.AddIns.ObdelixControls {
       }
       public TableNode Add(System.Drawing.Image nodeImage, params object[] values) {
          TableNode aNode = this.Add(values);
-         aNode.Image = nodeImage;
+         if (aNode != null) aNode.Image = nodeImage;
          return aNode;
       }
       public TableNode Add(Styles.SpriteSet nodeImageSprite, params object[] values) {
          TableNode aNode = this.Add(values);
-         aNode.ImageSprite = nodeImageSprite;
+         if (aNode != null) aNode.ImageSprite = nodeImageSprite;
          return aNode;
       }
       public TableNode Add(bool checkedValue, params object[] values) {
          TableNode aNode = this.Add(values);
-         aNode.Checked = checkedValue;
+         if (aNode != null) aNode.Checked = checkedValue;
          return aNode;
       }
       public TableNode Add(bool checkedValue, System.Drawing.Image nodeImage, params object[] values) {
          TableNode aNode = this.Add(values);
+         if (aNode == null) return null;
          aNode.Checked = checkedValue;
          aNode.Image = nodeImage;
          return aNode;
@@ -52,7 +53,7 @@ namespace ObroVik.AddIns.ObdelixControls {
          }
       }
       public void Sort(TableColumn column, System.Windows.Forms.SortOrder order) {
-         base.Sort(column.Comparison != null ? column.Comparison : (TableNode node1, TableNode node2) => {
+         base.Sort(column.Comparison != null ? (System.Comparison<TableNode>)((node1, node2) => order == System.Windows.Forms.SortOrder.Descending ? column.Comparison(node2, node1) : column.Comparison(node1, node2)) : (TableNode node1, TableNode node2) => {
             object value1 = node1[column];
             object value2 = node2[column];
             int result = 0;

@@ -70,6 +70,8 @@ namespace ObroVik.AddIns.Tests
             name.Comparison = (x, y) => ((string)y[name]).CompareTo((string)x[name]);
             table.Nodes.Sort(name, SortOrder.Ascending);
             Assert.Equal(new[] { "c", "b", "a" }, Names(table.Nodes, name));
+            table.Nodes.Sort(name, SortOrder.Descending);
+            Assert.Equal(new[] { "a", "b", "c" }, Names(table.Nodes, name));
         }
 
         [Fact]
