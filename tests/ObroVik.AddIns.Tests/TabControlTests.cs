@@ -103,6 +103,11 @@ namespace ObroVik.AddIns.Tests
             tabs.TabPages.Remove(third);
             Assert.DoesNotContain(third, tabs.Controls.Cast<Control>());
             Assert.Equal(0, tabs.SelectedIndex);
+
+            tabs.TabPages.Add(third);
+            ClickHeader(2);
+            Assert.Same(third, tabs.SelectedTab);
+            Assert.Contains(third, tabs.Controls.Cast<Control>());
         }
     }
 }
