@@ -308,6 +308,7 @@ namespace ObroVik.AddIns.ObdelixControls
 				text = value;
 				setAutoSize();
 				Invalidate();
+				OnTextChanged(EventArgs.Empty);
 			}
 		}
 
@@ -409,7 +410,7 @@ namespace ObroVik.AddIns.ObdelixControls
 
 		private Size getAutoSize()
 		{
-			if (currentStyle == null) return PreferredSize;
+			if (currentStyle == null) return base.GetPreferredSize(Size.Empty);
 			int width = 0;
 			int height = this.GetDPISize(currentStyle.DefaultSize.Height, DPI);
 			System.Drawing.Image bImage = getImage();

@@ -54,6 +54,8 @@ namespace ObroVik.AddIns.ObdelixControls
         return false;
       else if ((obj as CellParams).DragPosition != DragPosition)
         return false;
+      else if ((obj as CellParams).Column != Column)
+        return false;
       else if (Node != null && !Node.Equals((obj as CellParams).Node))
         return false;
       else if ((obj as CellParams).Node != null && !(obj as CellParams).Node.Equals(Node))
@@ -64,7 +66,7 @@ namespace ObroVik.AddIns.ObdelixControls
 
     public override int GetHashCode()
     {
-      return base.GetHashCode();
+      return ColumnIndex ^ (RowIndex << 16) ^ ((int)DragPosition << 8) ^ (Node == null ? 0 : Node.GetHashCode());
     }
   }
 }

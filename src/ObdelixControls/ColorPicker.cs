@@ -298,6 +298,7 @@ namespace ObroVik.AddIns.ObdelixControls {
 
       SolidBrush colorBrush = new SolidBrush(Color);
       e.Graphics.FillRectangle(colorBrush, colorRect);
+      colorBrush.Dispose();
 
       if (Focused) {
         int focusMargin = 4;

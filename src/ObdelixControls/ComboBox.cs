@@ -439,11 +439,11 @@ namespace ObroVik.AddIns.ObdelixControls
                 foreach (Control button in buttons)
                     Controls.Remove(button);
 
-                if (Buttons == null)
-                    return;
-
                 if (dropButton != null)                
                     Controls.Add(dropButton);                
+
+                if (Buttons == null)
+                    return;
                 foreach (Button button in Buttons)                
                     Controls.Add(button);
 
@@ -1426,7 +1426,7 @@ namespace ObroVik.AddIns.ObdelixControls
 				if (i == null)
 					continue;
 				IComboBoxItem itemObject = i as IComboBoxItem;
-				string txt = itemObject != null ? itemObject.Text : i.ToString();
+				string txt = (itemObject != null ? itemObject.Text : i.ToString()) ?? string.Empty;
 				int curidx = txt.ToLower().IndexOf(firstChar);
 				if (curidx == 0)
 				{
@@ -1483,6 +1483,7 @@ namespace ObroVik.AddIns.ObdelixControls
 				if (dropPopup != null)
 				{
 					dropPopup.Close();
+					dropPopup.Dispose();
 					dropPopup = null;
 				}
 				dropPopup = new InnerToolStripDropDown();
@@ -1615,7 +1616,11 @@ namespace ObroVik.AddIns.ObdelixControls
 			get { return buttons; }
 			set 
 			{
+				if (buttons != null)
+					buttons.ListChanged -= onButtonsListChanged;
 				buttons = value;
+				if (buttons != null)
+					buttons.ListChanged += onButtonsListChanged;
 				
 				initButtons();
 			}

@@ -184,9 +184,12 @@ namespace ObroVik.AddIns.ObdelixControls
             controls.Add(sampleButton);
             return controls;
         }
+        private static ContextMenu previewMenu = null;
         private static void onButton1Click(object sender, EventArgs e)
         {
-            ContextMenu contextMenu = new ContextMenu();
+            if (previewMenu != null)
+                previewMenu.Dispose();
+            ContextMenu contextMenu = previewMenu = new ContextMenu();
             ContextMenuGroup group1 = new ContextMenuGroup();
             group1.Text = "Test Group";
             contextMenu.Items.Add(group1);
@@ -211,7 +214,7 @@ namespace ObroVik.AddIns.ObdelixControls
             contextMenu.Items.Add(separator2);
             ContextMenuItem item5 = new ContextMenuItem();
             item5.Text = "Export to the selected folder";
-            item5.DropDownItems.Add(item4);
+            item5.DropDownItems.Add(new ContextMenuItem() { Text = item4.Text, ShortcutKeys = item4.ShortcutKeys });
             contextMenu.Items.Add(item5);
             ContextMenuItem item6 = new ContextMenuItem();
             item6.Text = "New template";

@@ -135,7 +135,7 @@ namespace ObroVik.AddIns.ObdelixControls
                 e.Graphics.DrawLine(linePen,
                     clientRect.X + ObroVik.AddIns.Common.DPIUtils.GetDPISize(currentStyle.LinePaddings.Left, DPI),
                     lineCenterY,
-                    clientRect.X + clientRect.Width - ObroVik.AddIns.Common.DPIUtils.GetDPISize(currentStyle.LinePaddings.Horizontal, DPI),
+                    clientRect.X + clientRect.Width - ObroVik.AddIns.Common.DPIUtils.GetDPISize(currentStyle.LinePaddings.Right, DPI),
                     lineCenterY);
                 linePen.Dispose();
                 linePen = null;

@@ -368,6 +368,7 @@ namespace ObroVik.AddIns.ObdelixControls
                     this.tooltip = null;
                 }
                 catch (Exception) { ; }
+                finally { this.tooltip = null; }
             };
             this.timer.Start();
 		}

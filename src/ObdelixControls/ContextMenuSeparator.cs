@@ -139,7 +139,7 @@ namespace ObroVik.AddIns.ObdelixControls
                 int y = Convert.ToInt32((rect.Height - currentStyle.LineHeight) / 2);
                 e.Graphics.DrawLine(pen, 
                     rect.X + DPIUtils.GetDPISize(this.currentStyle.LinePaddings.Left, this.DPI), y,
-                    rect.X + rect.Width - DPIUtils.GetDPISize(this.currentStyle.LinePaddings.Horizontal, this.DPI), y);
+                    rect.X + rect.Width - DPIUtils.GetDPISize(this.currentStyle.LinePaddings.Right, this.DPI), y);
                 pen.Dispose(); pen = null;
             }
         }    

@@ -134,6 +134,7 @@ namespace ObroVik.AddIns.ObdelixControls
                 text = value;
                 setAutoSize();
                 Invalidate();
+                OnTextChanged(EventArgs.Empty);
             }
         }
 

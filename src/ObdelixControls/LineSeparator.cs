@@ -138,12 +138,12 @@ namespace ObroVik.AddIns.ObdelixControls
             if (this.Width > this.Height)
             {
                 int top = displayRectangle.Y + Convert.ToInt32((displayRectangle.Height - lineWidth) / 2);
-                e.Graphics.DrawLine(pen, new Point(displayRectangle.X + Padding.Left + currentStyle.LinePaddings.Left, top), new Point(displayRectangle.X + Width - Padding.Horizontal - currentStyle.LinePaddings.Horizontal, top));
+                e.Graphics.DrawLine(pen, new Point(displayRectangle.X + Padding.Left + currentStyle.LinePaddings.Left, top), new Point(displayRectangle.X + Width - Padding.Right - currentStyle.LinePaddings.Right, top));
             }
             else
             {
                 int left = displayRectangle.X + Convert.ToInt32((displayRectangle.Width - lineWidth) / 2);
-                e.Graphics.DrawLine(pen, new Point(left, displayRectangle.X + Padding.Top + currentStyle.LinePaddings.Top), new Point(left, displayRectangle.X + Height - Padding.Vertical - currentStyle.LinePaddings.Vertical));
+                e.Graphics.DrawLine(pen, new Point(left, displayRectangle.X + Padding.Top + currentStyle.LinePaddings.Top), new Point(left, displayRectangle.X + Height - Padding.Bottom - currentStyle.LinePaddings.Bottom));
             }
             pen.Dispose(); pen = null;
         }

@@ -231,6 +231,8 @@ namespace ObroVik.AddIns.ObdelixControls
 					Rectangle focusRectangle = new Rectangle(r.X, r.Y, textSize.Width, tr.Height);					
 					ControlPaint.DrawFocusRectangle(e.Graphics, focusRectangle);
 				}                
+				if (f != currentStyle.GetFont(state, DPI))
+					f.Dispose();
 			}
 		}
 		

@@ -766,6 +766,8 @@ namespace ObroVik.AddIns.ObdelixControls
 
 
             this.PopupOpened = true;
+            if (this.calendarDropPopup != null)
+                this.calendarDropPopup.Dispose();
             this.calendarPopupPanel = new CalendarPopupPanel();
             this.calendarPopupPanel.DPI = this.DPI;
             this.calendarPopupPanel.DPIFactor = this.DPIFactor;            

@@ -317,7 +317,7 @@ namespace ObroVik.AddIns.ObdelixControls {
             if (dataGridDescriptionColumn != null) {
                 int descriptionColumnWidth = Convert.ToInt32((float)(ParentControl as ComboBox).InnerTextBox.Width / 100 * (ParentControl as ComboBox).DescriptionWidthPercent);
                 dataGridDescriptionColumn.Width = descriptionColumnWidth;
-                dataGridColumn.Width = this.Width - imageColumnWidth - descriptionColumnWidth;
+                dataGridColumn.Width = dataGridView.Width - imageColumnWidth - descriptionColumnWidth;
             } else dataGridColumn.Width = dataGridView.Width - imageColumnWidth;
         }
 
