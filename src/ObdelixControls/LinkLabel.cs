@@ -219,7 +219,8 @@ namespace ObroVik.AddIns.ObdelixControls
 				else
 					tff |= TextFormatFlags.WordBreak;
 				
-				Font f = currentStyle.GetFont(state, DPI);
+				Font styleFont = currentStyle.GetFont(state, DPI);
+				Font f = styleFont;
 				if ((LinkBehavior == LinkBehavior.AlwaysUnderline) || ((LinkBehavior == LinkBehavior.HoverUnderline) && (state== ControlState.Pressed)))
 					f = new Font(f, FontStyle.Underline);
 
@@ -231,7 +232,7 @@ namespace ObroVik.AddIns.ObdelixControls
 					Rectangle focusRectangle = new Rectangle(r.X, r.Y, textSize.Width, tr.Height);					
 					ControlPaint.DrawFocusRectangle(e.Graphics, focusRectangle);
 				}                
-				if (f != currentStyle.GetFont(state, DPI))
+				if (f != styleFont)
 					f.Dispose();
 			}
 		}
