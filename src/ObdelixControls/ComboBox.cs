@@ -1,6 +1,5 @@
 using ObroVik.AddIns.Common;
 using ObroVik.AddIns.Legacy;
-using ObroVik.AddIns.Resources;
 using ObroVik.AddIns.Styles;
 using ObroVik.NativeMethods;
 using System;

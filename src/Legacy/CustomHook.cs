@@ -55,8 +55,3 @@ namespace ObroVik.AddIns.Legacy
         }
     }
 }
-
-// ComboBox imports this namespace; nothing of the library lives in it now.
-namespace ObroVik.AddIns.Resources
-{
-}
