@@ -15,19 +15,19 @@ namespace ObroVik.AddIns.Common
         private Color linesColor = Color.FromArgb(221, 221, 221);
         private Color linesColorStep = Color.FromArgb(69, 130, 191);
 
-        private int intHaderLineStep = 1;
+        private int intHeaderLineStep = 1;
         public int LineStep
         {
-            get { return intHaderLineStep; }
-            set { intHaderLineStep = value; }
+            get { return intHeaderLineStep; }
+            set { intHeaderLineStep = value; }
         }
 
         private int intSteps = 2;
         private bool boHeaderLineVisible = true;
 
-        public StepsPainter(Control userControl, int intHaderLineStep, int intSteps, bool isHeaderLineVisible = true)
+        public StepsPainter(Control userControl, int intHeaderLineStep, int intSteps, bool isHeaderLineVisible = true)
         {
-            this.intHaderLineStep = intHaderLineStep;
+            this.intHeaderLineStep = intHeaderLineStep;
             this.intSteps = intSteps;
             this.boHeaderLineVisible = isHeaderLineVisible;
 
@@ -106,11 +106,11 @@ namespace ObroVik.AddIns.Common
             {
                 // draw goes to the right of start (x1,y1)
                 Point start1 = new Point(linesOffset, headerHeight);
-                int maxWidth1 = linesOffset + stepWidth * intHaderLineStep + lineWidth * (intHaderLineStep - 1);
+                int maxWidth1 = linesOffset + stepWidth * intHeaderLineStep + lineWidth * (intHeaderLineStep - 1);
                 Point end1 = new Point(maxWidth1, headerHeight);
                 e.Graphics.DrawLine(linePen3, start1, end1);
 
-                if (intHaderLineStep < intSteps)
+                if (intHeaderLineStep < intSteps)
                 {
                     start1 = new Point(maxWidth1 + lineWidth, headerHeight);
                     end1 = new Point(baseWidth, headerHeight);

@@ -163,8 +163,8 @@ namespace ObroVik.AddIns.Forms
                         Size oldLabelSize = obdelixMessageBoxForm.labelText.Size;
                         obdelixMessageBoxForm.labelText.Text = text;
                         Size labelPreferredSize = obdelixMessageBoxForm.labelText.GetPreferredSize(Size.Empty);
-                        int labelLeftWithIconCorrrection = obdelixMessageBoxForm.labelText.Left + DPIUtils.GetDPISize(36, obdelixMessageBoxForm.DPI);
-                        width = labelPreferredSize.Width + labelLeftWithIconCorrrection;
+                        int labelLeftWithIconCorrection = obdelixMessageBoxForm.labelText.Left + DPIUtils.GetDPISize(36, obdelixMessageBoxForm.DPI);
+                        width = labelPreferredSize.Width + labelLeftWithIconCorrection;
                         height = obdelixMessageBoxForm.labelText.Top * 2 + labelPreferredSize.Height + obdelixMessageBoxForm.panelBottom.Height + heightTemp;
                         if (height < heightIcon)
                             height = heightIcon;
@@ -372,7 +372,7 @@ namespace ObroVik.AddIns.Forms
         }
 
 
-        private void onWebBrowser_DocumentUselect(object sender, HtmlElementEventArgs e)
+        private void onWebBrowser_DocumentUnselect(object sender, HtmlElementEventArgs e)
         {
             webBrowser.Document.ExecCommand("Unselect", true, null);
         }
@@ -380,8 +380,8 @@ namespace ObroVik.AddIns.Forms
         private void onDocumentCompleted(object sender, WebBrowserDocumentCompletedEventArgs e)
         {
             this.webBrowser.Document.Click += new System.Windows.Forms.HtmlElementEventHandler(this.onWebBrowser_DocumentClick);
-            this.webBrowser.Document.Click += new System.Windows.Forms.HtmlElementEventHandler(this.onWebBrowser_DocumentUselect);
-            this.webBrowser.Document.MouseMove += new System.Windows.Forms.HtmlElementEventHandler(this.onWebBrowser_DocumentUselect);
+            this.webBrowser.Document.Click += new System.Windows.Forms.HtmlElementEventHandler(this.onWebBrowser_DocumentUnselect);
+            this.webBrowser.Document.MouseMove += new System.Windows.Forms.HtmlElementEventHandler(this.onWebBrowser_DocumentUnselect);
             int width = this.Size.Width;
             int height = this.Size.Height;
             Size oldLabelSize = this.webBrowser.Size;

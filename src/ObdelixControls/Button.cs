@@ -312,16 +312,16 @@ namespace ObroVik.AddIns.ObdelixControls
 			}
 		}
 
-		bool highlited
+		bool highlighted
 		{
 			get
 			{
-				return _highlited;
+				return _highlighted;
 			}
 			set
 			{
-				if (_highlited == value) return;
-				_highlited = value;
+				if (_highlighted == value) return;
+				_highlighted = value;
 				Invalidate();
 			}
 		}
@@ -338,7 +338,7 @@ namespace ObroVik.AddIns.ObdelixControls
 				Invalidate();
 			}
 		}
-		bool _highlited = false;
+		bool _highlighted = false;
 		bool _pressed = false;
 
 		bool pressed2 = false;
@@ -477,7 +477,7 @@ namespace ObroVik.AddIns.ObdelixControls
 		{
 			if (!Enabled) return ControlState.Disabled;
 			if (pressed || this.Pressed) return ControlState.Pressed;
-			if (highlited) return ControlState.Hover;
+			if (highlighted) return ControlState.Hover;
 			return ControlState.Normal;
 		}
 
@@ -700,7 +700,7 @@ namespace ObroVik.AddIns.ObdelixControls
 		protected override void OnMouseEnter(EventArgs e)
 		{
 			base.OnMouseEnter(e);
-			this.highlited = true;
+			this.highlighted = true;
 			if (this.Cursor == Cursors.Hand && Utils.SystemHandCursor != null)
 				this.Cursor = Utils.SystemHandCursor;
 		}
@@ -708,7 +708,7 @@ namespace ObroVik.AddIns.ObdelixControls
 		protected override void OnMouseLeave(EventArgs e)
 		{
 			base.OnMouseLeave(e);
-			this.highlited = false;
+			this.highlighted = false;
 		}
 
 		protected override void OnGotFocus(EventArgs e)

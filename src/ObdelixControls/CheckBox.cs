@@ -120,14 +120,14 @@ namespace ObroVik.AddIns.ObdelixControls
 			}
 		}
 
-		private bool _highlited = false;
-		private bool highlited
+		private bool _highlighted = false;
+		private bool highlighted
 		{
-			get { return _highlited; }
+			get { return _highlighted; }
 			set
 			{
-				if (_highlited == value) return;
-				_highlited = value;
+				if (_highlighted == value) return;
+				_highlighted = value;
 				Invalidate();
 			}
 		}
@@ -212,7 +212,7 @@ namespace ObroVik.AddIns.ObdelixControls
 		{
 			if (!this.Enabled) return ControlState.Disabled;
 			if (pressed) return ControlState.Pressed;
-			if (highlited) return ControlState.Hover;
+			if (highlighted) return ControlState.Hover;
 
 			return ControlState.Normal;
 		}
@@ -464,13 +464,13 @@ namespace ObroVik.AddIns.ObdelixControls
 		protected override void OnMouseEnter(EventArgs e)
 		{
 			base.OnMouseEnter(e);
-			highlited = true;
+			highlighted = true;
 		}
 
 		protected override void OnMouseLeave(EventArgs e)
 		{
 			base.OnMouseLeave(e);
-			highlited = false;
+			highlighted = false;
 		}
 
 		protected override void OnGotFocus(EventArgs e)

@@ -94,7 +94,7 @@ namespace ObroVik.AddIns.ObdelixControls
         }
         #endregion
 
-        #region Overriden methods
+        #region Overridden methods
         public override Size GetPreferredSize(Size proposedSize)
         {
             Size size = base.GetPreferredSize(proposedSize);

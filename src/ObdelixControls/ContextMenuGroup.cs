@@ -85,7 +85,7 @@ namespace ObroVik.AddIns.ObdelixControls
         }
         #endregion
 
-        #region Overriden methods
+        #region Overridden methods
         public override Size GetPreferredSize(Size constrainingSize)
         {
             Size size = base.GetPreferredSize(constrainingSize);

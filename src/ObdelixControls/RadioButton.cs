@@ -117,15 +117,15 @@ namespace ObroVik.AddIns.ObdelixControls {
 		}
 		private string text = null;
 
-		private bool _highlited = false;
-		private bool highlited {
+		private bool _highlighted = false;
+		private bool highlighted {
 			get {
-				return _highlited;
+				return _highlighted;
 			}
 			set {
-				if (_highlited == value)
+				if (_highlighted == value)
 					return;
-				_highlited = value;
+				_highlighted = value;
 				this.Invalidate();
 			}
 		}
@@ -205,7 +205,7 @@ namespace ObroVik.AddIns.ObdelixControls {
 				return ControlState.Disabled;
 			else if (pressed)
 				return ControlState.Pressed;
-			else if (highlited)
+			else if (highlighted)
 				return ControlState.Hover;
 			else
 				return ControlState.Normal;
@@ -245,14 +245,14 @@ namespace ObroVik.AddIns.ObdelixControls {
 					if (this.Checked) {
 						if (pressed)
 							rowIndex = 6;
-						else if (highlited)
+						else if (highlighted)
 							rowIndex = 5;
 						else
 							rowIndex = 4;
 					} else {
 						if (pressed)
 							rowIndex = 2;
-						else if (highlited)
+						else if (highlighted)
 							rowIndex = 1;
 						else
 							rowIndex = 0;
@@ -415,7 +415,7 @@ namespace ObroVik.AddIns.ObdelixControls {
 		/// <param name="e"></param>
 		protected override void OnMouseEnter(EventArgs e) {
 			base.OnMouseEnter(e);
-			this.highlited = true;
+			this.highlighted = true;
 		}
 
 		/// <summary>
@@ -424,7 +424,7 @@ namespace ObroVik.AddIns.ObdelixControls {
 		/// <param name="e"></param>
 		protected override void OnMouseLeave(EventArgs e) {
 			base.OnMouseLeave(e);
-			this.highlited = false;
+			this.highlighted = false;
 		}
 
 		/// <summary>

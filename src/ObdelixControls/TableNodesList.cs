@@ -70,9 +70,9 @@ namespace ObroVik.AddIns.ObdelixControls {
                node.Nodes.Sort(column, order);
          }
       }
-      public TableNode FindNode(object filedName, object value){
+      public TableNode FindNode(object fieldName, object value){
          foreach (TableNode node in this) {
-            TableNode subNode = node.FindNode(filedName, value);
+            TableNode subNode = node.FindNode(fieldName, value);
             if (subNode != null) return subNode;
          }
          return null;

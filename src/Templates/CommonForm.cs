@@ -39,7 +39,7 @@ namespace ObroVik.AddIns.Templates
 
 		public float DPIFactor => dpiFactor;
 
-		#region Constructors/Distructors
+		#region Constructors/Destructors
 		public CommonForm()
 		{
 		    InitializeDPI();
