@@ -15,25 +15,25 @@ namespace ObroVik.AddIns.Common
         private static DialogResult show(String text, String caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
             Boolean checkValue = false;
-            return Messages.show((IWin32Window)null, text, caption, buttons, icon, (String)null, ref checkValue, false);
+            return Messages.show(null, text, caption, buttons, icon, null, ref checkValue, false);
         }
 
         private static DialogResult show(Icon formIcon, String text, String caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
             Boolean checkValue = false;
-            return Messages.show((IWin32Window)null, formIcon, text, caption, buttons, icon, (String)null, ref checkValue, false);
+            return Messages.show(null, formIcon, text, caption, buttons, icon, null, ref checkValue, false);
         }
 
         private static DialogResult show(IWin32Window owner, String text, String caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
             Boolean checkValue = false;
-            return Messages.show(owner, text, caption, buttons, icon, (String)null, ref checkValue, false);
+            return Messages.show(owner, text, caption, buttons, icon, null, ref checkValue, false);
         }
 
         private static DialogResult show(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons, MessageBoxIcon icon)
         {
             Boolean checkValue = false;
-            return Messages.show(owner, formIcon, text, caption, buttons, icon, (String)null, ref checkValue, false);
+            return Messages.show(owner, formIcon, text, caption, buttons, icon, null, ref checkValue, false);
         }
 
         private static DialogResult show(IWin32Window owner, String text, String caption, MessageBoxButtons buttons, MessageBoxIcon icon, String checkCaption, ref Boolean checkValue, Boolean showLink)
@@ -53,7 +53,7 @@ namespace ObroVik.AddIns.Common
 
         private static DialogResult show(IWin32Window owner, String text, String caption, MessageBoxButtons buttons, MessageBoxIcon icon, String checkCaption, ref Boolean checkValue, Boolean showLink, Boolean closeDialogWhenClickLink, Boolean applyHTML)
         {
-            return Messages.show(owner, (Icon)null, text, caption, buttons, icon, checkCaption, ref checkValue, showLink, closeDialogWhenClickLink, applyHTML);
+            return Messages.show(owner, null, text, caption, buttons, icon, checkCaption, ref checkValue, showLink, closeDialogWhenClickLink, applyHTML);
         }
 
         private static DialogResult show(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons, MessageBoxIcon icon, String checkCaption, ref Boolean checkValue, Boolean showLink, Boolean closeDialogWhenClickLink, Boolean applyHTML)
@@ -65,7 +65,7 @@ namespace ObroVik.AddIns.Common
                 Trace.WriteLine((owner != null && !WinAPI.IsWindowVisible(owner.Handle)) ? "@@@ Owner Hidden" : "");
                 Trace.WriteLine((owner == null) ? "@@@ Messages owner=null" : "@@@ Messages owner.Handle == IntPtr.Zero");
                 IntPtr activeWindow = WinAPI.GetActiveWindow();
-                owner = (IWin32Window)new Win32WindowAdapter(activeWindow);
+                owner = new Win32WindowAdapter(activeWindow);
             }
 
             object obj = null;
@@ -76,8 +76,8 @@ namespace ObroVik.AddIns.Common
                 if (control != null)
                 {
                     PropertyInfo property = control.GetType().GetProperty("SelectionManager");
-                    if (property != (PropertyInfo)null)
-                        obj = control.GetType().InvokeMember("SelectionManager", BindingFlags.GetProperty, (Binder)null, (object)control, new object[0]);
+                    if (property != null)
+                        obj = control.GetType().InvokeMember("SelectionManager", BindingFlags.GetProperty, null, control, new object[0]);
                 }
             }
             catch (Exception)
@@ -86,27 +86,21 @@ namespace ObroVik.AddIns.Common
 
             if (obj != null)
             {
-                currentState = (Boolean)obj.GetType().InvokeMember("Enabled", BindingFlags.GetProperty, (Binder)null, obj, (Object[])null);
-                if ((Boolean)currentState)
-                    obj.GetType().InvokeMember("Enabled", BindingFlags.SetProperty, (Binder)null, obj, new object[1]
-                    {
-            (Object) false
-                    });
+                currentState = (Boolean)obj.GetType().InvokeMember("Enabled", BindingFlags.GetProperty, null, obj, null);
+                if (currentState)
+                    obj.GetType().InvokeMember("Enabled", BindingFlags.SetProperty, null, obj, new object[] { false });
             }
 
 
             DialogResult dialogResult = obdelixMessageBoxForm.Show(owner, formIcon, text, caption, buttons, icon, MessageBoxDefaultButton.Button1, checkCaption, ref checkValue, showLink, closeDialogWhenClickLink, applyHTML);
-            if (obj != null && (Boolean)currentState)
-                obj.GetType().InvokeMember("Enabled", BindingFlags.SetProperty, (Binder)null, obj, new object[1]
-                {
-          (Object) currentState
-                });
+            if (obj != null && currentState)
+                obj.GetType().InvokeMember("Enabled", BindingFlags.SetProperty, null, obj, new object[] { currentState });
             return dialogResult;
         }
 
         public static DialogResult ShowMessage(Icon formIcon, String text, String caption)
         {
-            return Messages.ShowMessage((IWin32Window)null, formIcon, text, caption);
+            return Messages.ShowMessage(null, formIcon, text, caption);
         }
 
         public static DialogResult ShowMessage(IWin32Window owner, Icon formIcon, String text, String caption)
@@ -117,36 +111,36 @@ namespace ObroVik.AddIns.Common
         public static DialogResult ShowWarning(Icon formIcon, String text, String caption)
         {
             Boolean checkValue = false;
-            return Messages.ShowWarning(formIcon, text, caption, MessageBoxButtons.OK, (String)null, ref checkValue);
+            return Messages.ShowWarning(formIcon, text, caption, MessageBoxButtons.OK, null, ref checkValue);
         }
 
         public static DialogResult ShowWarning(Icon formIcon, String text, String caption, Boolean showLink)
         {
             Boolean checkValue = false;
-            return Messages.show((IWin32Window)null, formIcon, text, caption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, (String)null, ref checkValue, showLink);
+            return Messages.show(null, formIcon, text, caption, MessageBoxButtons.OK, MessageBoxIcon.Exclamation, null, ref checkValue, showLink);
         }
 
         public static DialogResult ShowWarning(Icon formIcon, String text, String caption, MessageBoxButtons buttons)
         {
             Boolean checkValue = false;
-            return Messages.ShowWarning(formIcon, text, caption, buttons, (String)null, ref checkValue);
+            return Messages.ShowWarning(formIcon, text, caption, buttons, null, ref checkValue);
         }
 
         public static DialogResult ShowWarning(IWin32Window owner, Icon formIcon, String text, String caption)
         {
             Boolean checkValue = false;
-            return Messages.ShowWarning(owner, formIcon, text, caption, MessageBoxButtons.OK, (String)null, ref checkValue);
+            return Messages.ShowWarning(owner, formIcon, text, caption, MessageBoxButtons.OK, null, ref checkValue);
         }
 
         public static DialogResult ShowWarning(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons)
         {
             Boolean checkValue = false;
-            return Messages.ShowWarning(owner, formIcon, text, caption, buttons, (String)null, ref checkValue);
+            return Messages.ShowWarning(owner, formIcon, text, caption, buttons, null, ref checkValue);
         }
 
         public static DialogResult ShowWarning(Icon formIcon, String text, String caption, MessageBoxButtons buttons, String checkCaption, ref Boolean checkValue)
         {
-            return Messages.ShowWarning((IWin32Window)null, formIcon, text, caption, buttons, checkCaption, ref checkValue);
+            return Messages.ShowWarning(null, formIcon, text, caption, buttons, checkCaption, ref checkValue);
         }
 
         public static DialogResult ShowWarning(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons, String checkCaption, ref Boolean checkValue)
@@ -157,36 +151,36 @@ namespace ObroVik.AddIns.Common
         public static DialogResult ShowWarningLink(Icon formIcon, String text, String caption)
         {
             Boolean checkValue = false;
-            return Messages.ShowWarningLink(formIcon, text, caption, MessageBoxButtons.OK, (String)null, ref checkValue);
+            return Messages.ShowWarningLink(formIcon, text, caption, MessageBoxButtons.OK, null, ref checkValue);
         }
 
         public static DialogResult ShowWarningLink(Icon formIcon, String text, String caption, Boolean showLink)
         {
             Boolean checkValue = false;
-            return Messages.ShowWarningLink(formIcon, text, caption, MessageBoxButtons.OK, (String)null, ref checkValue);
+            return Messages.ShowWarningLink(formIcon, text, caption, MessageBoxButtons.OK, null, ref checkValue);
         }
 
         public static DialogResult ShowWarningLink(Icon formIcon, String text, String caption, MessageBoxButtons buttons)
         {
             Boolean checkValue = false;
-            return Messages.ShowWarningLink(formIcon, text, caption, buttons, (String)null, ref checkValue);
+            return Messages.ShowWarningLink(formIcon, text, caption, buttons, null, ref checkValue);
         }
 
         public static DialogResult ShowWarningLink(IWin32Window owner, Icon formIcon, String text, String caption)
         {
             Boolean checkValue = false;
-            return Messages.ShowWarningLink(owner, formIcon, text, caption, MessageBoxButtons.OK, (String)null, ref checkValue);
+            return Messages.ShowWarningLink(owner, formIcon, text, caption, MessageBoxButtons.OK, null, ref checkValue);
         }
 
         public static DialogResult ShowWarningLink(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons)
         {
             Boolean checkValue = false;
-            return Messages.ShowWarningLink(owner, formIcon, text, caption, buttons, (String)null, ref checkValue);
+            return Messages.ShowWarningLink(owner, formIcon, text, caption, buttons, null, ref checkValue);
         }
 
         public static DialogResult ShowWarningLink(Icon formIcon, String text, String caption, MessageBoxButtons buttons, String checkCaption, ref Boolean checkValue)
         {
-            return Messages.ShowWarningLink((IWin32Window)null, formIcon, text, caption, buttons, checkCaption, ref checkValue);
+            return Messages.ShowWarningLink(null, formIcon, text, caption, buttons, checkCaption, ref checkValue);
         }
 
         public static DialogResult ShowWarningLink(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons, String checkCaption, ref Boolean checkValue)
@@ -197,36 +191,36 @@ namespace ObroVik.AddIns.Common
         public static DialogResult ShowWarningHTML(Icon formIcon, String text, String caption)
         {
             Boolean checkValue = false;
-            return Messages.ShowWarningHTML(formIcon, text, caption, MessageBoxButtons.OK, (String)null, ref checkValue, true);
+            return Messages.ShowWarningHTML(formIcon, text, caption, MessageBoxButtons.OK, null, ref checkValue, true);
         }
 
         public static DialogResult ShowWarningHTML(Icon formIcon, String text, String caption, Boolean closeDialogWhenClickLink)
         {
             Boolean checkValue = false;
-            return Messages.ShowWarningHTML(formIcon, text, caption, MessageBoxButtons.OK, (String)null, ref checkValue, closeDialogWhenClickLink);
+            return Messages.ShowWarningHTML(formIcon, text, caption, MessageBoxButtons.OK, null, ref checkValue, closeDialogWhenClickLink);
         }
 
         public static DialogResult ShowWarningHTML(Icon formIcon, String text, String caption, MessageBoxButtons buttons, Boolean closeDialogWhenClickLink)
         {
             Boolean checkValue = false;
-            return Messages.ShowWarningHTML(formIcon, text, caption, buttons, (String)null, ref checkValue, closeDialogWhenClickLink);
+            return Messages.ShowWarningHTML(formIcon, text, caption, buttons, null, ref checkValue, closeDialogWhenClickLink);
         }
 
         public static DialogResult ShowWarningHTML(IWin32Window owner, Icon formIcon, String text, String caption, Boolean closeDialogWhenClickLink)
         {
             Boolean checkValue = false;
-            return Messages.ShowWarningHTML(owner, formIcon, text, caption, MessageBoxButtons.OK, (String)null, ref checkValue, closeDialogWhenClickLink);
+            return Messages.ShowWarningHTML(owner, formIcon, text, caption, MessageBoxButtons.OK, null, ref checkValue, closeDialogWhenClickLink);
         }
 
         public static DialogResult ShowWarningHTML(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons, Boolean closeDialogWhenClickLink)
         {
             Boolean checkValue = false;
-            return Messages.ShowWarningHTML(owner, formIcon, text, caption, buttons, (String)null, ref checkValue, closeDialogWhenClickLink);
+            return Messages.ShowWarningHTML(owner, formIcon, text, caption, buttons, null, ref checkValue, closeDialogWhenClickLink);
         }
 
         public static DialogResult ShowWarningHTML(Icon formIcon, String text, String caption, MessageBoxButtons buttons, String checkCaption, ref Boolean checkValue, Boolean closeDialogWhenClickLink)
         {
-            return Messages.ShowWarningHTML((IWin32Window)null, formIcon, text, caption, buttons, checkCaption, ref checkValue, closeDialogWhenClickLink);
+            return Messages.ShowWarningHTML(null, formIcon, text, caption, buttons, checkCaption, ref checkValue, closeDialogWhenClickLink);
         }
 
         public static DialogResult ShowWarningHTML(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons, String checkCaption, ref Boolean checkValue, Boolean closeDialogWhenClickLink)
@@ -246,7 +240,7 @@ namespace ObroVik.AddIns.Common
 
         public static DialogResult ShowInformation(Icon formIcon, String text, String caption, MessageBoxButtons buttons, String checkCaption, ref Boolean checkValue)
         {
-            return Messages.show((IWin32Window)null, formIcon, text, caption, buttons, MessageBoxIcon.Asterisk, checkCaption, ref checkValue, false);
+            return Messages.show(null, formIcon, text, caption, buttons, MessageBoxIcon.Asterisk, checkCaption, ref checkValue, false);
         }
 
         public static DialogResult ShowInformation(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons, String checkCaption, ref Boolean checkValue)
@@ -256,7 +250,7 @@ namespace ObroVik.AddIns.Common
 
         public static DialogResult ShowInformation(Icon formIcon, String text, String caption, MessageBoxButtons buttons)
         {
-            return Messages.show((IWin32Window)null, formIcon, text, caption, buttons, MessageBoxIcon.Asterisk);
+            return Messages.show(null, formIcon, text, caption, buttons, MessageBoxIcon.Asterisk);
         }
 
         public static DialogResult ShowInformation(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons)
@@ -266,7 +260,7 @@ namespace ObroVik.AddIns.Common
 
         public static DialogResult ShowInformationLink(Icon formIcon, String text, String caption, MessageBoxButtons buttons)
         {
-            return Messages.ShowInformationLink((IWin32Window)null, formIcon, text, caption, buttons);
+            return Messages.ShowInformationLink(null, formIcon, text, caption, buttons);
         }
 
         public static DialogResult ShowInformationLink(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons)
@@ -282,47 +276,47 @@ namespace ObroVik.AddIns.Common
 
         public static DialogResult ShowInformationLink(Icon formIcon, String text, String caption, MessageBoxButtons buttons, ref Boolean checkValue)
         {
-            return Messages.ShowInformationLink(formIcon, text, caption, buttons, (String)null, ref checkValue);
+            return Messages.ShowInformationLink(formIcon, text, caption, buttons, null, ref checkValue);
         }
 
         public static DialogResult ShowInformationLink(Icon formIcon, String text, String caption, MessageBoxButtons buttons, String checkCaption, ref Boolean checkValue)
         {
-            return Messages.ShowInformationLink((IWin32Window)null, formIcon, text, caption, buttons, checkCaption, ref checkValue);
+            return Messages.ShowInformationLink(null, formIcon, text, caption, buttons, checkCaption, ref checkValue);
         }
 
         public static DialogResult ShowInformationHTML(Icon formIcon, String text, String caption)
         {
             Boolean checkValue = false;
-            return Messages.ShowInformationHTML(formIcon, text, caption, MessageBoxButtons.OK, (String)null, ref checkValue, true);
+            return Messages.ShowInformationHTML(formIcon, text, caption, MessageBoxButtons.OK, null, ref checkValue, true);
         }
 
         public static DialogResult ShowInformationHTML(Icon formIcon, String text, String caption, Boolean closeDialogWhenClickLink)
         {
             Boolean checkValue = false;
-            return Messages.ShowInformationHTML(formIcon, text, caption, MessageBoxButtons.OK, (String)null, ref checkValue, closeDialogWhenClickLink);
+            return Messages.ShowInformationHTML(formIcon, text, caption, MessageBoxButtons.OK, null, ref checkValue, closeDialogWhenClickLink);
         }
 
         public static DialogResult ShowInformationHTML(Icon formIcon, String text, String caption, MessageBoxButtons buttons, Boolean closeDialogWhenClickLink)
         {
             Boolean checkValue = false;
-            return Messages.ShowInformationHTML(formIcon, text, caption, buttons, (String)null, ref checkValue, closeDialogWhenClickLink);
+            return Messages.ShowInformationHTML(formIcon, text, caption, buttons, null, ref checkValue, closeDialogWhenClickLink);
         }
 
         public static DialogResult ShowInformationHTML(IWin32Window owner, Icon formIcon, String text, String caption, Boolean closeDialogWhenClickLink)
         {
             Boolean checkValue = false;
-            return Messages.ShowInformationHTML(owner, formIcon, text, caption, MessageBoxButtons.OK, (String)null, ref checkValue, closeDialogWhenClickLink);
+            return Messages.ShowInformationHTML(owner, formIcon, text, caption, MessageBoxButtons.OK, null, ref checkValue, closeDialogWhenClickLink);
         }
 
         public static DialogResult ShowInformationHTML(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons, Boolean closeDialogWhenClickLink)
         {
             Boolean checkValue = false;
-            return Messages.ShowInformationHTML(owner, formIcon, text, caption, buttons, (String)null, ref checkValue, closeDialogWhenClickLink);
+            return Messages.ShowInformationHTML(owner, formIcon, text, caption, buttons, null, ref checkValue, closeDialogWhenClickLink);
         }
 
         public static DialogResult ShowInformationHTML(Icon formIcon, String text, String caption, MessageBoxButtons buttons, String checkCaption, ref Boolean checkValue, Boolean closeDialogWhenClickLink)
         {
-            return Messages.ShowInformationHTML((IWin32Window)null, formIcon, text, caption, buttons, checkCaption, ref checkValue, closeDialogWhenClickLink);
+            return Messages.ShowInformationHTML(null, formIcon, text, caption, buttons, checkCaption, ref checkValue, closeDialogWhenClickLink);
         }
 
         public static DialogResult ShowInformationHTML(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons, String checkCaption, ref Boolean checkValue, Boolean closeDialogWhenClickLink)
@@ -332,7 +326,7 @@ namespace ObroVik.AddIns.Common
 
         public static DialogResult ShowError(Icon formIcon, String text, String caption)
         {
-            return Messages.ShowError((IWin32Window)null, formIcon, text, caption);
+            return Messages.ShowError(null, formIcon, text, caption);
         }
 
         public static DialogResult ShowError(IWin32Window owner, Icon formIcon, String text, String caption)
@@ -342,12 +336,12 @@ namespace ObroVik.AddIns.Common
 
         public static DialogResult ShowQuestion(Icon formIcon, String text, String caption)
         {
-            return Messages.ShowQuestion((IWin32Window)null, formIcon, text, caption);
+            return Messages.ShowQuestion(null, formIcon, text, caption);
         }
 
         public static DialogResult ShowQuestion(Icon formIcon, String text, String caption, MessageBoxButtons buttons)
         {
-            return Messages.show((IWin32Window)null, formIcon, text, caption, buttons, MessageBoxIcon.Question);
+            return Messages.show(null, formIcon, text, caption, buttons, MessageBoxIcon.Question);
         }
 
         public static DialogResult ShowQuestion(IWin32Window owner, Icon formIcon, String text, String caption, MessageBoxButtons buttons)
@@ -362,12 +356,12 @@ namespace ObroVik.AddIns.Common
 
         public static DialogResult ShowQuestion(Icon formIcon, String text, String caption, String checkCaption, ref Boolean checkValue)
         {
-            return Messages.show((IWin32Window)null, formIcon, text, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question, checkCaption, ref checkValue, false);
+            return Messages.show(null, formIcon, text, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Question, checkCaption, ref checkValue, false);
         }
 
         public static DialogResult ShowQuestion(Icon formIcon, String text, String caption, MessageBoxButtons buttons, String checkCaption, ref Boolean checkValue)
         {
-            return Messages.show((IWin32Window)null, formIcon, text, caption, buttons, MessageBoxIcon.Question, checkCaption, ref checkValue, false);
+            return Messages.show(null, formIcon, text, caption, buttons, MessageBoxIcon.Question, checkCaption, ref checkValue, false);
         }
     }
 }
