@@ -9,15 +9,12 @@ namespace ObroVik.AddIns.Common
     {
         public static string GetAddinDirectory()
         {
-            string dir = String.Empty;
             Assembly curAssembly = Assembly.GetExecutingAssembly();
 
             UriBuilder uri = new UriBuilder(curAssembly.CodeBase);
             string path = Uri.UnescapeDataString(uri.Path.Replace("/", Path.DirectorySeparatorChar.ToString()) + uri.Fragment.Replace("/", Path.DirectorySeparatorChar.ToString()));
 
-            dir = Path.GetDirectoryName(path);
-
-            return dir;
+            return Path.GetDirectoryName(path);
         }
     }
 }

@@ -89,8 +89,6 @@ namespace ObroVik.AddIns.Common
 
         public static void SetCurrentThreadDPIContext()
         {
-
-            IntPtr res = IntPtr.Zero;
             try
             {
             }

@@ -23,8 +23,7 @@ namespace ObroVik.AddIns.Common {
             int count = matches.Count;
             if (count == 1)
             {
-                var res = String.Format(url, urlHostVersion);
-                return res;
+                return String.Format(url, urlHostVersion);
             }
             else
             {

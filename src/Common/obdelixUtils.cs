@@ -122,9 +122,7 @@ namespace ObroVik.AddIns.Common{
 
 		public static Version GetVersion(Assembly ass)
 		{
-			var result = new Version(ass.GetName().Version.ToString());
-
-			return result;
+			return new Version(ass.GetName().Version.ToString());
 		}
 
 		[Obsolete("В качестве замены в Consts добавить св-во public static Version ProductVersion{ get { return typeof(Consts).Assembly.GetName().Version; } }")]
@@ -133,29 +131,24 @@ namespace ObroVik.AddIns.Common{
 			Assembly execAssembly = Assembly.GetExecutingAssembly();
 			Version version = execAssembly.GetName().Version;
 
-			var result = string.Format("{0}.{1}.{2}.{3}", version.Major, version.Minor, version.Build, version.Revision);
-			return result;
+			return string.Format("{0}.{1}.{2}.{3}", version.Major, version.Minor, version.Build, version.Revision);
 		}
 
 		public static string GetAppDirectory()
 		{
-			string result = string.Empty;
 			Assembly execAssembly = Assembly.GetExecutingAssembly();
 			Uri uripath = new Uri(execAssembly.CodeBase);
 			string path = uripath.LocalPath + uripath.Fragment.Replace("/", @"\");
 			path = Uri.UnescapeDataString(path);
-			result = Path.GetDirectoryName(path);
-			return result;
+			return Path.GetDirectoryName(path);
 		}
 
 		public static string GetAssemblyDirectory(Assembly assembly)
 		{
-			string result = string.Empty;
 			Uri uripath = new Uri(assembly.CodeBase);
 			string path = uripath.LocalPath + uripath.Fragment.Replace("/", @"\");
 			path = Uri.UnescapeDataString(path);
-			result = Path.GetDirectoryName(path);
-			return result;
+			return Path.GetDirectoryName(path);
 		}
 
 		public static object GetActiveOleObject(string progID)

@@ -59,7 +59,6 @@ namespace ObroVik.AddIns.Forms
         private void resetLabelsDPI()
         {
             int width = this.Size.Width;
-            int height = this.Size.Height;
             if (this.labelText.Visible)
             {
                 Size oldLabelSize = this.labelText.Size;
@@ -189,7 +188,6 @@ namespace ObroVik.AddIns.Forms
                     obdelixMessageBoxForm.webBrowser.DocumentCompleted += new System.Windows.Forms.WebBrowserDocumentCompletedEventHandler(obdelixMessageBoxForm.onDocumentCompleted);
                     obdelixMessageBoxForm.labelText.Visible = false;
                     obdelixMessageBoxForm.labelTextLink.Visible = false;
-                    Size oldLabelSize = obdelixMessageBoxForm.webBrowser.Size;
                     obdelixMessageBoxForm.htmlText = text;
                     obdelixMessageBoxForm.fillHeadersHTML(text, obdelixMessageBoxForm.BackColor);
                 }

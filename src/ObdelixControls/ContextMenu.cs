@@ -135,7 +135,6 @@ namespace ObroVik.AddIns.ObdelixControls
         private void setSubmenusDirections()
         {
             Screen screen = Screen.FromControl(this);
-            Rectangle workingArea = screen.WorkingArea;
             bool closeToRight = (PointToScreen(new Point(DisplayRectangle.Right + Width, 0)).X >= screen.WorkingArea.Right);
             foreach (ToolStripMenuItem menuItem in Items)
             {

@@ -167,13 +167,11 @@ namespace ObroVik.AddIns.Templates
 			IntPtr hMon = WinAPI.MonitorFromWindow(ownerHandle, WinAPI.MONITOR_DEFAULTTONEAREST);
 			int dpiNew = DPIAwareAPI.GetDpiForMonitor(hMon, DPIAwareAPI.MonitorDPIType.Effective);
 			float dpiFactorNew = (float)dpiNew / (float)WinAPI.GetSystemDpi();
-			System.Windows.Forms.DialogResult dialogResult = System.Windows.Forms.DialogResult.None;
 			if (thisHandle == IntPtr.Zero) this.CreateHandle();
 			WinAPI.RECT rect = WinAPI.GetWindowRect(ownerHandle);
-			Location = new Point(rect.Left + (((int)rect.Width() - (int)Math.Round(this.Width * dpiFactorNew)) / 2),
-				rect.Top + (((int)rect.Height() - (int)Math.Round(this.Height * dpiFactorNew)) / 2));
-			dialogResult = ShowDialog(owner);
-			return dialogResult;
+			Location = new Point(rect.Left + ((rect.Width() - (int)Math.Round(this.Width * dpiFactorNew)) / 2),
+				rect.Top + ((rect.Height() - (int)Math.Round(this.Height * dpiFactorNew)) / 2));
+			return ShowDialog(owner);
 		}
 
 		protected virtual void OnDPIChanged(int dpi, float dpiFactor)
