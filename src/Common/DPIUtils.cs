@@ -100,7 +100,7 @@ namespace ObroVik.AddIns.Common
 		{
             if (dpi <= 0)
                 dpi = (int)DPI;
-			float k = baseSize * ((float)dpi / 96.0F);
+			float k = baseSize * ((float)dpi / DPI100);
 			return Convert.ToInt32(k);
 		}
 
@@ -108,7 +108,7 @@ namespace ObroVik.AddIns.Common
 		{
             if (dpi <= 0)
                 dpi = (int)DPI;
-            float k = baseSize * (96.0F / (float)dpi);
+            float k = baseSize * ((float)DPI100 / dpi);
 			return Convert.ToInt32(k);
 		}
 

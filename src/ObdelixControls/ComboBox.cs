@@ -992,15 +992,15 @@ namespace ObroVik.AddIns.ObdelixControls
                             }
                             if (FilterItem != null)
                             {
-                                FitlerItemEventArgs args1 = new FitlerItemEventArgs(item, value);
-                                FilterItem(this, args1);
-                                if (!args1.Cancel)
+                                FitlerItemEventArgs filterArgs = new FitlerItemEventArgs(item, value);
+                                FilterItem(this, filterArgs);
+                                if (!filterArgs.Cancel)
                                     idx = 0;
                             }
                             else
                             {
-                                IComboBoxItem itemObject1 = item as IComboBoxItem;
-                                string txt = itemObject1 != null ? itemObject1.Text : item.ToString();
+                                IComboBoxItem itemObject = item as IComboBoxItem;
+                                string txt = itemObject != null ? itemObject.Text : item.ToString();
                                 if (txt != null)
                                     idx = txt.ToLower().IndexOf(value);
                             }

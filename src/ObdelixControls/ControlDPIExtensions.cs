@@ -58,20 +58,20 @@ namespace ObroVik.AddIns.ObdelixControls
 
     public static int GetDPISize(this Control control, int baseSize)
     {
-      int dpi = 96;
+      int dpi = DPIUtils.DPI100;
       try
       {
         dpi = (int)control.GetType().InvokeMember("DPI", BindingFlags.GetProperty, null, control, null);
       }
       catch (Exception)
       { }
-      float sz = (float)baseSize * ((float)dpi / 96.0f);
+      float sz = (float)baseSize * ((float)dpi / DPIUtils.DPI100);
       return Convert.ToInt32(sz);
     }
 
     public static int GetDPISize(this Control control, int baseSize, int dpi)
     {
-      float sz = (float)baseSize * ((float)dpi / 96.0f);
+      float sz = (float)baseSize * ((float)dpi / DPIUtils.DPI100);
       return Convert.ToInt32(sz);
     }
 
