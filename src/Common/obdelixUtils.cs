@@ -156,7 +156,7 @@ namespace ObroVik.AddIns.Common{
 			object objOleObject = null;
 			try
 			{
-				objOleObject = Marshal.GetActiveObject((string)progID);
+				objOleObject = Marshal.GetActiveObject(progID);
 			}
 			catch (COMException ex)
 			{

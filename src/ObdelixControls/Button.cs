@@ -518,7 +518,7 @@ namespace ObroVik.AddIns.ObdelixControls
 				var borderColor = currentStyle.GetBorderColor(state);
 				if (!Utils.IsEmptyColor(borderColor))
 				{
-					var pen = new Pen(borderColor, (float)borderWidth);
+					var pen = new Pen(borderColor, borderWidth);
 					var penRect = new Rectangle(baseRect.X, baseRect.Y, baseRect.Width - borderWidth, baseRect.Height - borderWidth);
 					g.DrawRectangle(pen, penRect);
 					if (pen != null) pen.Dispose();

@@ -538,7 +538,7 @@ namespace ObroVik.AddIns.ObdelixControls
 				int offset = -1;
 				if (DPI >= 120)
 					offset = 0;
-				innerTextBox.Location = new Point(Padding.Left + imageWidth + currentStyle.TextPaddings.Left, (int)((Height - innerTextBox.Height) / 2) - offset);
+				innerTextBox.Location = new Point(Padding.Left + imageWidth + currentStyle.TextPaddings.Left, (Height - innerTextBox.Height) / 2 - offset);
 				innerTextBox.Width = Width - innerTextBox.Left - currentStyle.TextPaddings.Right - sum;
 				
 				if (ShowDescription)
@@ -752,8 +752,7 @@ namespace ObroVik.AddIns.ObdelixControls
 			{
 				try
 				{
-					object result = null;
-					result = val.GetType().InvokeMember("Description",
+					object result = val.GetType().InvokeMember("Description",
 						 BindingFlags.GetProperty,
 						 null,
 						 val,

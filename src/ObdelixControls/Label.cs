@@ -263,8 +263,7 @@ namespace ObroVik.AddIns.ObdelixControls
             {
                 Color textColor = currentStyle.GetForeColor(state);
 
-                Rectangle textRectangle = Rectangle.Empty;
-                textRectangle = new Rectangle(
+                Rectangle textRectangle = new Rectangle(
                     displayRectangle.X + this.GetDPISize(currentStyle.TextPaddings.Left, DPI),
                     displayRectangle.Y + this.GetDPISize(currentStyle.TextPaddings.Top, DPI),
                     displayRectangle.Width - this.GetDPISize(currentStyle.TextPaddings.Horizontal, DPI),

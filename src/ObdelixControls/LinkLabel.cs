@@ -145,7 +145,7 @@ namespace ObroVik.AddIns.ObdelixControls
 				return ControlState.Normal;				
 		}
 
-		private bool isHoleLink()
+		private bool isWholeLink()
 		{
 			if (LinkArea.Start != 0)
 				return false;
@@ -156,7 +156,7 @@ namespace ObroVik.AddIns.ObdelixControls
 
 		protected override void OnPaint(System.Windows.Forms.PaintEventArgs e) 
 		{
-			if (!isHoleLink())
+			if (!isWholeLink())
 			{
 				base.OnPaint(e);
 				return;
@@ -189,9 +189,7 @@ namespace ObroVik.AddIns.ObdelixControls
 			if (!String.IsNullOrEmpty(this.Text)) 
 			{ 
 				Color forecolor = currentStyle.GetForeColor(state);
-				Rectangle tr = Rectangle.Empty;
-				
-				tr = new Rectangle(r.X, r.Y, r.Width, r.Height);
+				Rectangle tr = new Rectangle(r.X, r.Y, r.Width, r.Height);
 				TextFormatFlags tff = TextFormatFlags.NoPrefix | TextFormatFlags.NoPadding;
 				
 				if (!this.AutoSize)

@@ -316,7 +316,7 @@ namespace ObroVik.AddIns.ObdelixControls
                 return imageSprite;
             }
             set {
-                if ((object)imageSprite == (object)value)
+                if (imageSprite == value)
                     return;
                 imageSprite = value;
                 Image = imageSprite != null ? imageSprite.GetImage(DPI) : null;

@@ -88,7 +88,7 @@ namespace ObroVik.AddIns.ObdelixControls
             int borderWidth = currentStyle.GetBorderWidth(state);
             if (!Utils.IsEmptyColor(borderColor) && borderWidth > 0)
             {
-                using (Pen borderPen = new Pen(borderColor, (float)borderWidth))
+                using (Pen borderPen = new Pen(borderColor, borderWidth))
                 {
                     int top = baseRect.Y;
                     int bottom = baseRect.Y + baseRect.Height - borderWidth;
