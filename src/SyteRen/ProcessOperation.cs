@@ -10,16 +10,16 @@ namespace SyteRen
 {
     class ProcessOperation
     {
-        public static void ReturnLoadBehaviorTo3(string RegistryKey, Bitness bit)
+        public static void ReturnLoadBehaviorTo3(string addinRegistryKey, Bitness bit)
 		{
             Trace.WriteLine("@@@");
             Trace.WriteLine("@@@ Ixnenex ReturnLoadBehaviorTo3");
-            Trace.WriteLine("RegistryKey = " + RegistryKey);
+            Trace.WriteLine("RegistryKey = " + addinRegistryKey);
             RegistryKey view = Microsoft.Win32.RegistryKey.
             OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser,
             bit == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64);
 
-            Microsoft.Win32.RegistryKey registryKey = view.OpenSubKey(RegistryKey, true);
+            Microsoft.Win32.RegistryKey registryKey = view.OpenSubKey(addinRegistryKey, true);
 
             if (registryKey != null)
             {
@@ -48,7 +48,7 @@ namespace SyteRen
             OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine,
             bit == Bitness.x86 ? RegistryView.Registry32 : RegistryView.Registry64);
 
-            Microsoft.Win32.RegistryKey registryKeyLM = viewLM.OpenSubKey(RegistryKey, true);
+            Microsoft.Win32.RegistryKey registryKeyLM = viewLM.OpenSubKey(addinRegistryKey, true);
 
             if (registryKeyLM != null)
             {
