@@ -1,6 +1,6 @@
 /*
  * A plain stand-in for Windows' user32.dll, for running the library under Mono on Linux.
- * It is not Windows: it answers each function that src/NativeMethods imports as one screen
+ * It is not Windows: it answers each function that the library imports from user32 as one screen
  * at 96 dpi with no active window. A posted message is accepted and not delivered, a hook is
  * installed and never fires, a window rectangle is empty, no key is pressed.
  * Built into libuser32.so by Directory.Build.targets, where Mono finds it for DllImport("user32.dll").
